@@ -1,0 +1,26 @@
+using UxDto;
+namespace BLL
+{
+    public class dtoLanguage
+    {
+       public string Name { get; set; }
+       public string Icon { get; set; }
+       public int DisplayOrder { get; set; }
+       public string Lang { get; set; }
+
+
+
+    /// <summary>
+    /// Fills this Dto object from a Language
+    /// </summary>
+    public dtoLanguage Set(MT4.Model.Language Language)
+    {
+        Name = Language.Name;
+        Icon = Language.Icon;
+        DisplayOrder = Language.DisplayOrder.Value;
+        Lang = Language.Lang;
+        return this;
+    }
+
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace BLL.Engines
+{
+    /// <summary>
+    /// 
+    /// </summary>
+    public class Ex4Engine : EngineBase
+    {
+        #region Constructors
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="iProgress"></param>
+        /// <param name="startStep"></param>
+        /// <param name="endStep"></param>
+        public Ex4Engine(IProgress<BuildProgress> iProgress, int startStep, int endStep)
+            : base(iProgress, startStep, endStep)
+        { }
+
+        #endregion
+
+        #region Functions
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="mql"></param>
+        /// <param name="stdout"></param>
+        /// <param name="success"></param>
+        /// <returns></returns>
+        public string Compile(string mql, ref string stdout, ref bool success)
+        {
+            string tmp_mq4_filename = "";
+
+            success = false;
+
+            try
+            {
+                // Option values
+                Options options = new Options();
+                string compiler = options.GetValue("Compiler");
+
+                if (string.IsNullOrEmpty(compiler))
+                {
+                    Log(_T("Compiler value not defined. Go to") + " Configuration->Compiler", true);
+                    return tmp_mq4_filename;
+                }
+
+                if (!File.Exists(compiler))
+                {
+                    Log(compiler + " " + _T("Compiler executable file not found. Go to") + " Configuration->Compiler", true);
+                    return tmp_mq4_filename;
+                }
+
+                string EAFolder = options.GetValue("platform");
+
+                if (File.Exists(EAFolder)) EAFolder = Path.GetDirectoryName(EAFolder);
+
+                if (string.IsNullOrEmpty(EAFolder))
+                {
+                    EAFolder = Path.Combine(Interface.PlatformService.Instance.GetBaseFolder(), "experts");
+
+                    if (!Directory.Exists(EAFolder)) Directory.CreateDirectory(EAFolder);
+
+                    Log(_T("Platform not set. Saving file in") + ": " + EAFolder);
+                }
+
+                tmp_mq4_filename = Path.Combine(EAFolder, ProgramMain.Program.SelectedSystemName + ".mq4");
+
+                File.WriteAllText(tmp_mq4_filename, mql);
+
+                // Compiler parameters
+                string includefolder = "";
+                string opt_flags = options.GetValue("Include Folder");
+
+                if (!string.IsNullOrEmpty(opt_flags))
+                {
+                    includefolder = " /i:" + opt_flags; ;
+                }
+
+                string compilerflags = "";
+                opt_flags = options.GetValue("Compiler Flags");
+                
+                if (!string.IsNullOrEmpty(opt_flags))
+                {
+                    compilerflags = " " +  opt_flags; ;
+                }
+
+                // compile Start
+                string parameters = includefolder + compilerflags;
+                string error_stdout = "";
+                string error_out = "";
+
+                vProcess.Compile(compiler, parameters, tmp_mq4_filename, ref stdout, ref error_stdout, true, ref error_out);
+
+                // Check for errors
+                string errortext = " : error ";
+
+                if (!stdout.Contains(errortext))
+                    success = true;
+            }
+            catch (Exception ex)
+            {
+                Log(ex);
+            }
+
+            return tmp_mq4_filename;
+        }
+
+        /// <summary>
+        /// Return all platform folders
+        /// </summary>
+        /// <returns></returns>
+        public static List<string> GetAllPlatformFolders()
+        {
+            List<string> folders = new List<string>();
+
+            return folders;
+        }
+
+        #endregion
+    }
+}

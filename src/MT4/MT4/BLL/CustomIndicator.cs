@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Dto;
+using System;
+using Nevron.Nov.UI;
+using Interface;
+using MT4.Model;
+using System.Linq;
+using System.IO;
+using Model = MT4.Model;
+
+namespace BLL
+{
+    public class CustomIndicators
+    {
+        public List<dtoFunction> LoadAll(string path)
+        {
+
+            var list = new List<dtoFunction>();
+
+            try
+            {
+                if (Directory.Exists(path))
+                {
+
+                    var files = Directory.GetFiles(path,"*."+Interface.PlatformService.Instance.GetPlatformBinaryExtension());
+
+                    foreach (var file in files)
+                    {
+                        var name = Path.GetFileNameWithoutExtension(file);
+
+                        var drawing = new dtoFunction(Guid.NewGuid().ToString(), "icustom");
+
+                        drawing.Name = name;
+                        drawing.FunctionTypeType = "function-icustom";
+                        drawing.LibraryFunctionName = "icustom";
+                        drawing.bAllowClone = true;
+                        drawing.Configured = false;
+                        drawing.DisplayInfoes.Clear();
+
+                        drawing.DisplayInfoes.Add( new dtoDisplayInfo () { ElementGuid=drawing.ElementGuid, TreeviewName="treeview-function", TreeviewMenuPath="Indicators", IconIndexMedium=0, DisplayOrder=1});
+
+                        drawing.DisplayInfoes.Add(new dtoDisplayInfo { ElementGuid = drawing.ElementGuid, TreeviewName = "treeview-function", TreeviewMenuPath = "Custom Indicators", IconIndexMedium = 0, DisplayOrder = 2 });
+
+                        drawing.Parameters.Add(new dtoVariable() { Name="symbol",  Value = "CHART", ElementGuid=Guid.NewGuid().ToString(), FunctionParameterGuid=drawing.ElementGuid, DataType="string",VarType="parameter", SystemName=drawing.SystemName,  DisplayOrder=1, ParmCategory="parameter", bReadOnly=false});
+
+                        drawing.Parameters.Add(new dtoVariable() { Name = "timeframe", Value = "CHART", ElementGuid = Guid.NewGuid().ToString(), FunctionParameterGuid = drawing.ElementGuid, DataType = "integer", VarType = "parameter", SystemName = drawing.SystemName, DisplayOrder = 2, ParmCategory = "parameter", bReadOnly = false });
+
+                        drawing.Parameters.Add(new dtoVariable() { Name = "name", Value = drawing.Name,  ElementGuid = Guid.NewGuid().ToString(), FunctionParameterGuid = drawing.ElementGuid, DataType = "string", VarType = "parameter", SystemName = drawing.SystemName, DisplayOrder = 3, ParmCategory = "parameter", bReadOnly=true });
+
+                        drawing.Parameters.Add(new dtoVariable() { Name = "ci_add_parameter",  ElementGuid = Guid.NewGuid().ToString(), FunctionParameterGuid = drawing.ElementGuid, DataType = "void", VarType = "parameter", SystemName = drawing.SystemName, DisplayOrder = 4, ParmCategory = "parameter", Value=_T("Add Paramter"), ToolTip= _T("Click to configure input parameters and output lines of Custom Indicator ") +drawing.Name, NVPs=new List<dtoNVP>()
+                        { new dtoNVP () {   Name="icustom", Value="ci_add_parameter"}}
+                        });
+
+                        drawing.Parameters.Add(new dtoVariable() { Name = "ci_mode_parameter", Value = "0", ElementGuid = Guid.NewGuid().ToString(), FunctionParameterGuid = drawing.ElementGuid, DataType = "integer", VarType = "parameter", SystemName = drawing.SystemName, DisplayOrder = 98, ParmCategory = "parameter", bReadOnly=false, NVPs = new List<dtoNVP>()
+                        { new dtoNVP () {   Name="icustom", Value="ci_mode_parameter"}}
+                        });
+
+                        drawing.Parameters.Add(new dtoVariable() { Name = "shift", Value = "1", ElementGuid = Guid.NewGuid().ToString(), FunctionParameterGuid = drawing.ElementGuid, DataType = "integer", VarType = "parameter", SystemName = drawing.SystemName, DisplayOrder = 99, ParmCategory = "parameter", bReadOnly=false });
+
+                        list.Add(drawing);
+                    }
+
+                    using (var config = new PlatformDAL<Model.Function>())
+                    {
+                        var drawings = config.Table.Where(f => f.SystemName == "icustom").ToList();
+
+                        foreach (var d in drawings)
+                        {
+                            config.Table.Remove(d);
+                        }
+
+                        config.SaveChanges();
+                    }
+
+                    using (var config = new PlatformDAL<Model.Function>())
+                    {
+                        foreach (dtoFunction dto in list)
+                        {
+                            var mm = new Model.Function().Set(dto);
+                            config.Table.Add(mm);
+                        }
+
+                        config.SaveChanges();
+
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
+            }
+
+            return list;
+        }
+
+        public void LoadFromIdfFile(string fullpathfilename)
+        {
+            System.Windows.Forms.MessageBox.Show("Load Idf " + fullpathfilename);
+            try
+            {
+
+                if (System.IO.File.Exists(fullpathfilename))
+                {
+
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.Log(ex);
+            }
+        }
+
+        private string _T(string text)
+        {
+            return Utils._T(text);
+        }
+
+    }
+}
