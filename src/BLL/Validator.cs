@@ -1,4 +1,3 @@
-using dto;
 using MT4.Model;
 using ProgramMain;
 using System;

@@ -119,6 +119,11 @@ namespace BLL.Engines
         {
             List<string> folders = new List<string>();
 
+            string terminals = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes", "Terminal");
+            if (Directory.Exists(terminals))
+                foreach (string terminal in Directory.GetDirectories(terminals))
+                    if (Directory.Exists(Path.Combine(terminal, "MQL4", "Experts"))) folders.Add(Path.Combine(terminal, "MQL4", "Experts"));
+
             return folders;
         }
 

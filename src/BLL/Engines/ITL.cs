@@ -1,4 +1,3 @@
-using dto;
 using MT4.Model;
 using System;
 using System.Collections;
@@ -173,7 +172,7 @@ namespace BLL.Engines
 
                             if (function != null)
                             {
-                                dtofunction = new dto.dtoFunction(function, function.ElementGuid);
+                                dtofunction = new dtoFunction(function, function.ElementGuid);
 
                                 // If entry point is read from predefined library
                                 if (function.EntryPoint)
@@ -185,7 +184,7 @@ namespace BLL.Engines
                                         dtofunction.ReturnType = maybe.ReturnType;
                                         dtofunction.CodeType = maybe.CodeType;
                                         if (maybe.Parameters != null && maybe.Parameters.Count > 0)
-                                            dtofunction.Parameters = maybe.Parameters.ToList().ConvertAll(x => new dto.dtoVariable(x, ""));
+                                            dtofunction.Parameters = maybe.Parameters.ToList().ConvertAll(x => new dtoVariable(x, ""));
 
                                         if (maybe.Dependencies != null && maybe.Dependencies.Count > 0)
                                         {

@@ -9,7 +9,6 @@ namespace BLL.Engines
     using System.Text;
     using System.Windows.Forms;
     using MindFusion.Diagramming;
-    using MindFusion.Diagramming.Layout;
     using System.Linq;
     using MT4.Model;
     using UxDto;

@@ -24,6 +24,8 @@ namespace MT4.Engines
 
         private static void LoadEngines()
         {
+            iNativeCodeEngineBase engine = new Mql4Engine();
+            _engineTable[engine.TargetLanguage] = engine;
         }
     }
 }

@@ -157,7 +157,7 @@ namespace Interface
 
         public void OpenWebPage(string url)
         {
-
+            System.Diagnostics.Process.Start(url);
         }
 
         public void Copy(string sourceDirectory, string targetDirectory)
@@ -358,7 +358,7 @@ namespace Interface
 
         public uxDtoFunction NewSystem(string name = "")
         {
-            return BLL.Utils.NewSystem();
+            return BLL.Utils.NewSystem(name);
         }
 
         public uxDtoFunction GetSystem(string guid)

@@ -116,7 +116,7 @@ namespace ProgramMain
                 }
 
                 //Set Include
-                string include = System.IO.Path.Combine(Folder.Base, "tools\\mql4\\include");
+                string include = System.IO.Path.Combine(Folder.Base, "tools", "mql4", "include");
                 if (System.IO.Directory.Exists(include))
                 {
                     files = Directory.GetFiles(include, "*.mqh");
@@ -129,7 +129,7 @@ namespace ProgramMain
                 }
 
                 //Set Functional Tests
-                string functionalTestFolder = System.IO.Path.Combine(Folder.Base, "Wizards\\FunctionalTests");
+                string functionalTestFolder = System.IO.Path.Combine(Folder.Base, "Wizards", "FunctionalTests");
                 if (System.IO.Directory.Exists(functionalTestFolder))
                 {
                     string option = "FunctionalTestFolder";

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Interface;
-using Dto;
 using System.Drawing;
 using System.Threading;
 using ShellInterface;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Dto;
 using System;
-using Nevron.Nov.UI;
 using Interface;
 using MT4.Model;
 using System.Linq;
@@ -101,7 +99,18 @@ namespace BLL
 
                 if (System.IO.File.Exists(fullpathfilename))
                 {
-
+                    var name = Path.GetFileNameWithoutExtension(fullpathfilename);
+                    using (var config = new ConfigDAL<IdfTable>())
+                    {
+                        config.Table.RemoveRange(config.Table.Where(i => i.CiName == name));
+                        int order = 0;
+                        foreach (var line in File.ReadAllLines(fullpathfilename).Where(l => l.Trim().Length > 0))
+                        {
+                            var cells = line.Split(',').Select(c => c.Trim()).Concat(new[] { "", "", "", "" }).ToArray();
+                            config.Table.Add(new IdfTable { Platform = ProgramMain.Program.Platform.ToLower(), CiName = name, ValueType = cells[0], DataName = cells[1], DataType = cells[2], DataValue = cells[3], DisplayOrder = ++order });
+                        }
+                        config.SaveChanges();
+                    }
                 }
             }
             catch (Exception ex)

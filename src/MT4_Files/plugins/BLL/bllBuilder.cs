@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using AutoMapper;
 using MT4.Model;
 using ProgramMain;
-using MT4_Model;
 using ShellInterface;
-using TaskInterface;
 using UxDto;
 using System.Linq;
 
