@@ -287,24 +287,24 @@ namespace BLL
 
         public static bool Save(uxDtoFunction function)
         {
-            return Save<Function>(function.ElementGuid, f => f.Set(function));
+            return Save<Function>(function, f => f.Set(function));
         }
 
         public static bool Save(uxDtoVariable variable)
         {
-            return Save<Variable>(variable.ElementGuid, v => v.Set(variable));
+            return Save<Variable>(variable, v => v.Set(variable));
         }
 
         public static bool Save(uxDtoLogic logic)
         {
-            return Save<Element>(logic.ElementGuid, e => e.Set(logic));
+            return Save<Element>(logic, e => e.Set(logic));
         }
 
         public static bool Save(uxDtoElement element)
         {
             if (element is uxDtoFunction) return Save((uxDtoFunction)element);
             if (element is uxDtoVariable) return Save((uxDtoVariable)element);
-            return Save<Element>(element.ElementGuid, e => e.Set(element));
+            return Save<Element>(element, e => e.Set(element));
         }
 
         /// <summary>
@@ -320,10 +320,13 @@ namespace BLL
         }
 
         /// <summary>
-        /// Updates the stored element of the guid, or adds a new one
+        /// Updates the stored element, or adds a new one; its offset and tag are its own
         /// </summary>
-        private static bool Save<T>(string guid, Action<T> set) where T : Element, new()
+        private static bool Save<T>(uxDtoElement element, Action<T> set) where T : Element, new()
         {
+            var guid = element.ElementGuid;
+            if (element.Offset != null) element.Offset.ElementGuid = guid;
+            if (element.Tag != null) element.Tag.ElementGuid = guid;
             try
             {
                 using (var dal = new PlatformDAL<T>())

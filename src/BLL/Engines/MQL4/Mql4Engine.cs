@@ -108,7 +108,9 @@ namespace BLL.Engines
 
                 using (var fDal = new MT4.Model.PlatformDAL<MT4.Model.Function>())
                 {
-                    elementGuids.AddRange(fDal.Table.Where(i => i.FunctionTypeType == "function-platform" && i.Name.StartsWith("On") || i.Name == "fnWriteComment").Select(i => i.ElementGuid).ToList());
+                    var platformFunctions = fDal.Table.Where(i => i.FunctionTypeType == "function-platform" && i.Name.StartsWith("On") || i.Name == "fnWriteComment").ToList();
+                    platformFunctions.ForEach(Add); // always taken in
+                    elementGuids.AddRange(platformFunctions.Select(i => i.ElementGuid).ToList());
                 }
             }
             else
