@@ -129,7 +129,7 @@ namespace Shell.Main
 
         public void Log(string message)
         {
-            if (Output.InvokeRequired) Output.BeginInvoke(new Action<string>(Log), message);
+            if (Output.IsHandleCreated && Output.InvokeRequired) Output.BeginInvoke(new Action<string>(Log), message);
             else Output.AppendText(message + Environment.NewLine);
         }
 

@@ -161,5 +161,28 @@ namespace MT4.Tests
             Assert.Contains("count = count + 1;\n}\n\n//__DALSAFEN_ONTICK_END__\n\nreturn ;\n}", mql);
             Assert.DoesNotContain("LOOP__", mql);
         }
+    
+        [Fact]
+        public void BuildTakesTheCodeOfAnElementTypeFromItsExtension()
+        {
+            Assert.IsType<BLL.Engines.Mql4Engine>(MT4.Engines.EngineFactory.GetNativeCodeEngine("MT4"));
+            var options = new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Stubs.dll") },
+                Path.Combine(Platform.GetExtensionDirectory(), "Trailing.dll"));
+            var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "using System.Collections.Generic; public class trailingstop : ExtensionInterfaces.INativeCode { " +
+                "public List<UxDto.uxDtoElement> Dependencies { get { return new List<UxDto.uxDtoElement>(); } } public string Declaration { get { return \"\"; } } " +
+                "public string Prototype { get { return \"\"; } } public string Code { get { return \"\"; } } public string Call { get { return \"TrailStops(20);\"; } } }");
+            Assert.Empty(compiled.Errors);
+            MT4.Engines.ExtensionService.Load();
+
+            var system = NewSelectedSystem("ExtensionBuild");
+            var start = Start(system);
+            var trailing = InSystem(new uxDtoElement { Name = "trail", Type = "trailingstop" }, system);
+            Draw(system, Node("start", start, "Next"), Node("trail", trailing), Link("start", 0, "trail"));
+
+            string mqlFileName;
+            Assert.Equal(0, Build(out mqlFileName));
+            Assert.Contains("TrailStops(20);", File.ReadAllLines(mqlFileName));
+        }
     }
 }

@@ -9,12 +9,16 @@ namespace MT4.Tests
 {
     /// <summary>
     /// The program started as Main starts it (but for its question), in a working folder of its own:
-    /// the Export folder copied there, DataDirectory pointed at its databases, the tools set.
+    /// the Export folder copied there, DataDirectory pointed at its databases, the tools set, the IDE window made.
     /// </summary>
     public abstract class ProgramTest
     {
         public static readonly string Home = Path.Combine(Path.GetTempPath(), "mt4-tests-" + Guid.NewGuid().ToString("N"));
-        private static Shell.Main.DalsafenIDE _ide;
+
+        /// <summary>
+        /// The IDE window the program opens, as the program's shell
+        /// </summary>
+        protected static readonly Shell.Main.DalsafenIDE Ide;
 
         static ProgramTest()
         {
@@ -22,6 +26,8 @@ namespace MT4.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
             Step("LoadExportFiles");
             Step("SetTools");
+            Ide = new Shell.Main.DalsafenIDE(Platform);
+            ProgramMain.Program.ShellService = Ide.GetShellService();
         }
 
         protected static void Step(string name)
@@ -32,22 +38,6 @@ namespace MT4.Tests
         protected static Interface.PlatformInstance Platform
         {
             get { return Interface.PlatformService.Instance; }
-        }
-
-        /// <summary>
-        /// The IDE window the program opens, as the program's shell
-        /// </summary>
-        protected static Shell.Main.DalsafenIDE Ide
-        {
-            get
-            {
-                if (_ide == null)
-                {
-                    _ide = new Shell.Main.DalsafenIDE(Platform);
-                    ProgramMain.Program.ShellService = _ide.GetShellService();
-                }
-                return _ide;
-            }
         }
 
         /// <summary>

@@ -202,6 +202,7 @@ namespace BLL.Engines
                         }
                         break;
                     default:
+                        if (MT4.Engines.ExtensionService.Contains(ElementType)) goto case "logic";
                         Utils.Log("unsupported element type: " +  ElementType + " for guid: " + Guid);
                         break;
                 }

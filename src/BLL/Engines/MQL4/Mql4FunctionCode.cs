@@ -41,17 +41,18 @@ namespace BLL.Engines.Mql4
 
                 List<dtoVariable> parameters = new List<dtoVariable>();
 
-                string prototype = System.Text.RegularExpressions.Regex.Replace(dtoFunc.Code, @"\s+", " ");
+                string prototype = dtoFunc.Code;
 
                 string[] lines = prototype.Split(Environment.NewLine.ToCharArray());
                 if (lines.Count() > 0 && lines[0].Contains(_depend))
                 {
                     CreateDependency(dtoFunc, lines[0]);
+                    lines = lines.Skip(1).ToArray();
                 }
 
                 if (lines.Count() > 0)
                 {
-                    prototype = string.Join("\n", lines);
+                    prototype = System.Text.RegularExpressions.Regex.Replace(string.Join("\n", lines), @"\s+", " ");
                 }
 
                 if (string.IsNullOrWhiteSpace(prototype))
