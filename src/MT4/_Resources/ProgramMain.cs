@@ -426,6 +426,10 @@ namespace ProgramMain
                         cfg.CreateMap<MT4.Model.Element, uxDtoLogic>();
                         cfg.CreateMap<uxDtoLogic, MT4.Model.Element>();
                         #endregion
+                        #region Welcome
+                        cfg.CreateMap<MT4.Model.WelcomeIcon, uxDtoWelcomeIcon>();
+                        cfg.CreateMap<MT4.Model.HowTo, uxDtoHowTo>();
+                        #endregion
                         #region Loop
                         cfg.CreateMap<BLL.dtoLoop, uxDtoLoop>();
                         cfg.CreateMap<uxDtoLoop, BLL.dtoLoop>();

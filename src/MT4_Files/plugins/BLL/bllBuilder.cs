@@ -524,7 +524,7 @@ namespace BLL
             {
                 using (var dal = new ConfigDAL<Enumeration>())
                 {
-                    string name = list.Select(i => i.Name).FirstOrDefault();
+                    string name = list.Select(i => i.ListName).FirstOrDefault();
                     var confs8 = dal.Table.Where(i => i.Name == name).ToList();
                     foreach (var conf in confs8)
                     {
@@ -543,7 +543,8 @@ namespace BLL
                         {
                             Platform = Program.Platform.ToLower(),
                             Name = i.ListName,
-                            Value = i.UserValue,
+                            Value = i.Name,
+                            UserValue = i.UserValue,
                             DisplayOrder = i.DisplayOrder,
                             EnumType = "user"
                         });
