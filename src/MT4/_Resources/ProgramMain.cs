@@ -25,6 +25,7 @@ namespace ProgramMain
         static public IShellService ShellService = null;
         static public bool UseGoldenDatabase = false;
         static Mutex mutex = new Mutex(false, guid);
+        static FileStream instanceLock;
         static string m_log = "";
         static string m_datadirSave = "";
 
@@ -34,7 +35,7 @@ namespace ProgramMain
         [STAThread]
         static void Main()
         {
-            if (mutex.WaitOne(5, false) == false)
+            if (mutex.WaitOne(5, false) == false || !LockInstance())
             {
                 MessageBox.Show("DALSAFEN is already running", "DALSAFEN is already running");
                 return;
@@ -72,6 +73,23 @@ namespace ProgramMain
             finally
             {
                 mutex.ReleaseMutex();
+            }
+        }
+
+        /// <summary>
+        /// Mono's named mutexes hold within one process only: a lock on a file keeps the program to one instance there too
+        /// </summary>
+        private static bool LockInstance()
+        {
+            try
+            {
+                instanceLock = File.Open(Path.Combine(Path.GetTempPath(), guid + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                instanceLock.Lock(0, 1);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
             }
         }
 

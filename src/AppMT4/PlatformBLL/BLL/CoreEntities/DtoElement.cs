@@ -38,7 +38,7 @@ namespace BLL
             Tag.ElementGuid = ElementGuid;
             bAllowClone = true;
             Author = "user";
-            Version = "1.0";
+            Version = Utils.ElementVersion;
             TimeStamp = DateTime.Now.ToString();
             Platform = ProgramMain.Program.Platform.ToLower();
         }
