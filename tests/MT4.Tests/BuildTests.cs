@@ -12,11 +12,6 @@ namespace MT4.Tests
     /// </summary>
     public class BuildTests : ProgramTest
     {
-        private static string Guid()
-        {
-            return System.Guid.NewGuid().ToString();
-        }
-
         private static T InSystem<T>(T element, uxDtoFunction system) where T : uxDtoElement
         {
             element.ElementGuid = element.ElementGuid ?? Guid();

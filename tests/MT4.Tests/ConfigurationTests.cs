@@ -21,7 +21,7 @@ namespace MT4.Tests
         public void ChooseListsComeFromTheEnumerationsAndTheVariables()
         {
             var system = NewSelectedSystem("ListsJob");
-            var variable = new uxDtoVariable { ElementGuid = System.Guid.NewGuid().ToString(), Name = "direction", Type = "variable", DataType = "int", VarType = "system",
+            var variable = new uxDtoVariable { ElementGuid = Guid(), Name = "direction", Type = "variable", DataType = "int", VarType = "system",
                 Value = "DIRECTION_BUY", EnumName = "direction", SystemGuid = system.ElementGuid, SystemName = system.Name };
             Assert.True(Platform.SaveToDatabase(variable));
 
@@ -46,7 +46,7 @@ namespace MT4.Tests
         public void ParameterEnumerationFallsBackFromEnumToFunctionParameterFunctionParameterThenVariables()
         {
             var system = NewSelectedSystem("FallbackJob");
-            Assert.True(Platform.SaveToDatabase(new uxDtoVariable { ElementGuid = System.Guid.NewGuid().ToString(), Name = "fallbackLevel", Type = "variable", DataType = "double",
+            Assert.True(Platform.SaveToDatabase(new uxDtoVariable { ElementGuid = Guid(), Name = "fallbackLevel", Type = "variable", DataType = "double",
                 VarType = "system", SystemGuid = system.ElementGuid, SystemName = system.Name }));
             Platform.Save(UserList("fnProbe.mode", "BY_FUNCTION_PARAMETER"));
             Platform.Save(UserList("fnProbe", "BY_FUNCTION"));

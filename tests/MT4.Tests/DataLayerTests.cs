@@ -11,11 +11,6 @@ namespace MT4.Tests
     /// </summary>
     public class DataLayerTests : ProgramTest
     {
-        private static string Guid()
-        {
-            return System.Guid.NewGuid().ToString();
-        }
-
         [Fact]
         public void ElementSavedWithItsPartsComesBackWhole()
         {

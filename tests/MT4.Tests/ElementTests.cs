@@ -11,11 +11,6 @@ namespace MT4.Tests
     /// </summary>
     public class ElementTests : ProgramTest
     {
-        private static string Guid()
-        {
-            return System.Guid.NewGuid().ToString();
-        }
-
         private static uxDtoFunction Function(uxDtoFunction system, string name)
         {
             return new uxDtoFunction

@@ -15,11 +15,6 @@ namespace MT4.Tests
     /// </summary>
     public class ExchangeTests : ProgramTest
     {
-        private static string Guid()
-        {
-            return System.Guid.NewGuid().ToString();
-        }
-
         private static uxDtoFunction ExportedSystem()
         {
             var system = NewSelectedSystem("ExportJob");

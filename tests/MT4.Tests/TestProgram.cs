@@ -13,7 +13,7 @@ namespace MT4.Tests
     /// </summary>
     public abstract class ProgramTest
     {
-        public static readonly string Home = Path.Combine(Path.GetTempPath(), "mt4-tests-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Home = Path.Combine(Path.GetTempPath(), "mt4-tests-" + System.Guid.NewGuid().ToString("N"));
 
         /// <summary>
         /// The IDE window the program opens, as the program's shell
@@ -33,6 +33,11 @@ namespace MT4.Tests
         protected static void Step(string name)
         {
             typeof(ProgramMain.Program).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        }
+
+        protected static string Guid()
+        {
+            return System.Guid.NewGuid().ToString();
         }
 
         protected static Interface.PlatformInstance Platform
