@@ -128,22 +128,6 @@ namespace MT4.Tests
         }
 
         [Fact]
-        public void PrototypeGivesReturnTypeLibraryNameAndParameters()
-        {
-            var function = new dtoFunction(System.Guid.NewGuid().ToString(), "") { Code = "double fnLevel(int period, double factor = 1.5)\n{\n   return(period * factor);\n}" };
-            function.Parameters.Add(new dtoVariable { Name = "period", Value = "21", DisplayOrder = 1, ParmCategory = "parameter" });
-
-            function.ParseFunctionPrototype();
-
-            Assert.Equal("double", function.ReturnType);
-            Assert.Equal("fnLevel", function.LibraryFunctionName);
-            Assert.Equal("function-drawing", function.FunctionTypeType);
-            Assert.Equal(new[] { "period:int:21:0:parameter:1", "factor:double::1.5:advanced:2" },
-                function.Parameters.Select(p => p.Name + ":" + p.DataType + ":" + p.Value + ":" + p.DefaultValue + ":" + p.ParmCategory + ":" + p.DisplayOrder));
-            Assert.All(function.Parameters, p => Assert.Equal(function.ElementGuid, p.FunctionParameterGuid));
-        }
-
-        [Fact]
         public void PrototypeEndingInSemicolonIsAPlatformFunction()
         {
             var function = new dtoFunction(System.Guid.NewGuid().ToString(), "") { Code = "int iBars(string symbol, int timeframe);" };

@@ -116,9 +116,9 @@ namespace MT4.Tests
 
             Platform.BuildLanguageTables();
 
-            Assert.Equal("Erstellt", BLL.Utils._T("Build Success", "de"));
-            Assert.Equal("Build Success", BLL.Utils._T("Build Success"));
-            Assert.Equal("Build Failed", BLL.Utils._T("Build Failed", "de"));
+            Assert.Equal("Erstellt", Platform._T("Build Success", "de"));
+            Assert.Equal("Build Success", Platform._T("Build Success"));
+            Assert.Equal("Build Failed", Platform._T("Build Failed", "de"));
         }
 
         [Fact]

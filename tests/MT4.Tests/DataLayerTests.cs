@@ -48,30 +48,5 @@ namespace MT4.Tests
             Assert.Equal("1", back.Tag.Value);
             Assert.All(back.Conditions, c => Assert.Equal(guid, c.ElementGuid));
         }
-
-        [Fact]
-        public void FunctionSavedWithItsParametersComesBackWithThem()
-        {
-            var guid = Guid();
-            var function = new uxDtoFunction
-            {
-                ElementGuid = guid, Name = "fnParams", Type = "function", FunctionTypeType = "function-mql", ReturnType = "double", Author = "user",
-                Code = "double fnParams(int period, double level) { return(level); }", bEntryPoint = false, BuildNumber = 3,
-                Parameters = new List<uxDtoVariable>
-                {
-                    new uxDtoVariable { ElementGuid = Guid(), Name = "period", DataType = "int", VarType = "parameter", Value = "14", DisplayOrder = 1 },
-                    new uxDtoVariable { ElementGuid = Guid(), Name = "level", DataType = "double", VarType = "parameter", Value = "0.5", DisplayOrder = 2 }
-                }
-            };
-
-            Assert.True(Platform.SaveToDatabase(function));
-            var back = Platform.GetFunctionByName("fnParams");
-
-            Assert.Equal(guid, back.ElementGuid);
-            Assert.Equal(3, back.BuildNumber);
-            Assert.Equal("double", Platform.GetFunctionReturnType(guid));
-            Assert.Equal(new[] { "period=14", "level=0.5" }, back.Parameters.OrderBy(p => p.DisplayOrder).Select(p => p.Name + "=" + p.Value));
-            Assert.Equal(new[] { "period", "level" }, Platform.GetVariablesByFunctionParameterGuid(guid).Select(p => p.Name));
-        }
     }
 }

@@ -105,18 +105,22 @@ namespace MT4.Tests
         {
             var function = new uxDtoFunction
             {
-                ElementGuid = Guid(), Name = "fnCross", Type = "function", FunctionTypeType = "function-mql", Author = "user",
-                Code = "//depend:fnWriteComment\nbool fnCross(double fast, double slow, int shift = 1)\n{\n   fnWriteComment(\"cross\");\n   return(fast > slow);\n}",
+                ElementGuid = Guid(), Name = "fnPointsToPips", Type = "function", FunctionTypeType = "function-mql", Author = "user",
+                Code = "//depend:fnWriteComment\nint fnPointsToPips(double points, double factor, int shift = 1)\n{\n   fnWriteComment(\"pips\");\n   return(points * factor);\n}",
                 DisplayInfoes = new List<uxDtoDisplayInfo> { new uxDtoDisplayInfo { TreeviewName = "treeview-function", DisplayOrder = 1 } }
             };
 
             Platform.ParseFunctionPrototypeFromCode(ref function);
 
-            Assert.Equal("bool", function.ReturnType);
-            Assert.Equal("fnCross", function.LibraryFunctionName);
+            Assert.Equal("int", function.ReturnType);
+            Assert.Equal("fnPointsToPips", function.LibraryFunctionName);
             Assert.Equal("platform-fnwritecomment", function.Dependencies.Single().DependencyGuid);
-            Assert.Equal(new[] { "fast:parameter", "slow:parameter", "shift:advanced" }, function.Parameters.Select(p => p.Name + ":" + p.ParmCategory));
-            Assert.Equal("bool fnCross(double fast,double slow,int shift)", Platform.GetCodePrototype(function));
+            Assert.Equal(new[] { "points:parameter", "factor:parameter", "shift:advanced" }, function.Parameters.Select(p => p.Name + ":" + p.ParmCategory));
+            Assert.Equal("int fnPointsToPips(double points,double factor,int shift)", Platform.GetCodePrototype(function));
+
+            function.Parameters.Reverse();
+            Assert.True(Platform.SaveToDatabase(function));
+            Assert.Equal("int fnPointsToPips(double points,double factor,int shift)", Platform.GetCodePrototype(Platform.GetFunctionByName("fnPointsToPips")));
         }
 
         [Fact]
@@ -137,7 +141,7 @@ namespace MT4.Tests
         [Fact]
         public void DefaultValueAndParameterDataTypeFollowTheDataType()
         {
-            Assert.Equal(new[] { "0", "false", "string", "Black", "" }, new[] { "int", "bool", "string", "color", "void" }.Select(Platform.DefaultValue));
+            Assert.Equal(new[] { "0", "0", "false", "string", "Black", "" }, new[] { "int", "double", "bool", "string", "color", "void" }.Select(Platform.DefaultValue));
             Assert.Equal(new[] { PlatformEnum.ParamterDataType.Integer, PlatformEnum.ParamterDataType.Boolean, PlatformEnum.ParamterDataType.DateTime, PlatformEnum.ParamterDataType.Double },
                 new[] { "int", "boolean", "datetime", "double" }.Select(Platform.GetParameterDataType).ToArray());
         }

@@ -572,12 +572,12 @@ namespace Interface
 
         public string _T(string text)
         {
-            return text;
+            return BLL.Utils._T(text);
         }
 
         public string _T(string text, string culture)
         {
-            return text;
+            return BLL.Utils._T(text, culture);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace BLL.Engines.Mql4
                             dtoFunc.FunctionTypeType = "function-platform";
                         }
 
-                        dtoFunc.LibraryFunctionName = prototype.Substring(0, indexLeftParen).Replace(returnType, "").Trim();
+                        dtoFunc.LibraryFunctionName = prototype.Substring(0, indexLeftParen).Trim().Split(' ').Last();
 
                         /// get parameter string - from inside ( and ) from prototype
                         string parm = prototype.Substring(indexLeftParen + 1, (indexRightParen - (indexLeftParen + 1)));

@@ -211,7 +211,7 @@ namespace BLL.Engines.Mql4
         {
             get
             {
-                string type = "double";
+                string type = "0";
 
                 switch (m_variable.DataType.ToLower())
                 {

@@ -62,7 +62,7 @@ namespace BLL.Engines.Mql4
             {
                 string retType = string.IsNullOrEmpty(m_function.ReturnType) ? "void" : m_function.ReturnType;
                 string parameters = "";
-                foreach (dtoVariable vr in m_function.Parameters)    
+                foreach (dtoVariable vr in m_function.Parameters.OrderBy(p => p.DisplayOrder))    
                     parameters +=  Mql4Utils.GetMql4DataType(vr.DataType) + " " +  vr.Name + ",";
 
                 if (parameters.Length>0)
