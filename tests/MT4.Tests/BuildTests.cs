@@ -179,5 +179,39 @@ namespace MT4.Tests
             Assert.Equal(0, Build(out mqlFileName));
             Assert.Contains("TrailStops(20);", File.ReadAllLines(mqlFileName));
         }
+
+        [Fact]
+        public void BuildDeclaresTheMessageCounterAndConcatenatesTheValueAndLastError()
+        {
+            var system = NewSelectedSystem("MessageBuild");
+            var start = Start(system);
+            var level = InSystem(new uxDtoVariable { Name = "level", Type = "variable", DataType = "integer", VarType = "system", Value = "Bars", DefaultValue = "0",
+                Messages = new[] { "this.m_cmData.CheckBoxSendMessage", "this.m_cmData.CheckBoxThisValue", "this.m_cmData.CheckBoxLastError", "this.m_cmOutput.CheckBoxNotify" }
+                    .Select(t => new uxDtoMessage { Type = t, bEnabled = true }).Concat(new[] { new uxDtoMessage { Type = "this.m_cmOutput.SendCountNotification", MessageData = "3" } }).ToList() }, system);
+            Draw(system, Node("start", start, "Next"), Node("level", level, "Next"), Link("start", 0, "level"));
+
+            string mqlFileName;
+            Assert.Equal(0, Build(out mqlFileName));
+
+            var mql = File.ReadAllLines(mqlFileName);
+            Assert.Contains("int level_si_notify_count1 = 0;", mql);
+            Assert.Contains("level_msg1 = StringConcatenate(level_msg1,\"Value of level:\",level);", mql);
+            Assert.Contains("level_msg1 = StringConcatenate(level_msg1,\"LastError: \",ErrorDescription(GetLastError()));", mql);
+            Assert.Contains("if( level_si_notify_count1 < 3)", mql);
+        }
+
+        [Fact]
+        public void CompilerThatWritesMuchToItsErrorStreamIsReadToTheEnd()
+        {
+            var compiler = Path.Combine(Home, "noisy.sh");
+            File.WriteAllText(compiler, "head -c 200000 /dev/zero | tr '\\0' e >&2\necho compiled\n");
+            string stdout = "", stderr = "", log = "";
+
+            var compile = System.Threading.Tasks.Task.Run(() => BLL.vProcess.Compile("/bin/sh", "", compiler, ref stdout, ref stderr, false, ref log));
+
+            Assert.True(compile.Wait(30000) && compile.Result);
+            Assert.Equal(200000, stderr.Length);
+            Assert.StartsWith("compiled", stdout);
+        }
     }
 }

@@ -49,6 +49,26 @@ namespace MT4.Tests
 
             Assert.Contains("(( ( Close[1] > High[2] ) && ( Close[1+1] < High[2+1]) ))", new Mql4Branch(up).Call);
             Assert.Contains("(( ( Low[1] < Open[1] ) && ( Low[1+1] > Open[1+1]) ))", new Mql4Branch(down).Call);
+
+            up.Conditions[0].NumOpenParenthesis = 1;
+            up.Conditions[0].NextOperation = "OR";
+            down.Conditions[0].NumCloseParenthesis = 1;
+            var grouped = Logic(up.Conditions[0], down.Conditions[0]);
+            Assert.Contains("if ( ((( ( Close[1] > High[2] ) && ( Close[1+1] < High[2+1]) )) || (( ( Low[1] < Open[1] ) && ( Low[1+1] > Open[1+1]) ))))", new Mql4Branch(grouped).Call);
+        }
+
+        [Fact]
+        public void BranchCrossOfAFunctionCallsItOnThePreviousBar()
+        {
+            var system = NewSelectedSystem("CrossJob");
+            foreach (var name in new[] { "fnLevel", "fnBand" })
+                Assert.True(Platform.SaveToDatabase(new UxDto.uxDtoFunction { ElementGuid = Guid(), Name = name, Type = "function", FunctionTypeType = "function-mql",
+                    ReturnType = "double", LibraryFunctionName = name, SystemGuid = system.ElementGuid, SystemName = system.Name,
+                    Parameters = name == "fnLevel" ? new List<UxDto.uxDtoVariable>() : new List<UxDto.uxDtoVariable> { new UxDto.uxDtoVariable { ElementGuid = Guid(), Name = "shift", DataType = "int", VarType = "parameter", Value = "1" } } }));
+
+            var call = new Mql4Branch(Logic(new dtoCondition { LeftOperand = "_fnBand", Operator = "CROSS_UP", RightOperand = "_fnLevel", NextOperation = "" })).Call;
+
+            Assert.Contains("( ( _fnBand > _fnLevel ) && ( fnBand(1+1) < fnLevel()) )", call);
         }
 
         [Fact]
@@ -81,6 +101,9 @@ namespace MT4.Tests
             variable.Offset = new dtoOffset { bOffsetEnabled = true, Action = "-", OffsetValue = "0.5", Point = "" };
             Assert.Equal("Ask - ( 0.5 )", new Mql4Variable(variable).Value);
 
+            variable.Offset = new dtoOffset { bOffsetEnabled = true, Action = "*", OffsetValue = "2", Point = "" };
+            Assert.Equal("Ask * ( 2 )", new Mql4Variable(variable).Value);
+
             variable.Value = "";
             variable.DefaultValue = "1.5";
             variable.Offset = new dtoOffset();
@@ -95,6 +118,11 @@ namespace MT4.Tests
 
             Assert.Equal("extern int period = 14;", new Mql4Variable(input).GetDeclaration(new List<Mql4Base>()));
             Assert.Equal("bool flag = false;", new Mql4Variable(hidden).GetDeclaration(new List<Mql4Base>()));
+
+            var quoted = new dtoVariable { Name = "label", DataType = "string", VarType = "system", DefaultValue = "", Value = "\"EA\"" };
+            var unquoted = new dtoVariable { Name = "note", DataType = "string", VarType = "system", DefaultValue = "", Value = "" };
+            Assert.Equal("string label = \"\";", new Mql4Variable(quoted).GetDeclaration(new List<Mql4Base>()));
+            Assert.Equal("string note = \"\";", new Mql4Variable(unquoted).GetDeclaration(new List<Mql4Base>()));
         }
 
         [Fact]

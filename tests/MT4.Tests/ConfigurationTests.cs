@@ -40,6 +40,10 @@ namespace MT4.Tests
             Assert.Equal("none", Platform.GetEnumerationType("no-such-list"));
             Assert.Contains(Platform.GetAllEnumerations(true), i => i.ListName == "timeframe" && i.Name == "PERIOD_H1" && i.UserValue == "60");
             Assert.Equal(new[] { "System Functions", "Indicators", "Custom Indicators" }, Platform.GetTreeViewMenus().Select(t => t.MenuNames));
+
+            var other = NewSelectedSystem("OtherListsJob");
+            Assert.True(Platform.SaveToDatabase(new uxDtoVariable { ElementGuid = Guid(), Name = "spread", Type = "variable", DataType = "int", VarType = "system", SystemGuid = other.ElementGuid, SystemName = other.Name }));
+            Assert.Equal(new[] { "spread" }, Platform.GetAllChooseLists(other.ElementGuid)[3].Select(i => i.Name));
         }
 
         [Fact]

@@ -90,11 +90,13 @@ namespace MT4.Tests
             Platform.GetAllCustomIndicators(folder);
             Assert.Equal(2, Platform.GetTreeviewFunctions().Count(f => f.SystemName == "icustom"));
 
+            var dialogs = 0;
             var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != Ide).ToList()) form.Close(); };
+            timer.Tick += (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != Ide).ToList()) { dialogs++; form.Close(); } };
             timer.Start();
             Platform.LoadFromIdfFile(Path.Combine(folder, "Bands.idf"));
             timer.Stop();
+            Assert.Equal(0, dialogs);
             using (var config = new MT4.Model.ConfigDAL<MT4.Model.IdfTable>())
                 Assert.Equal(new[] { "1 input Period int 20", "2 input Deviation double 2.0", "3 line Upper double 0" },
                     config.Table.Where(i => i.CiName == "Bands").OrderBy(i => i.DisplayOrder).ToList().Select(i => i.DisplayOrder + " " + i.ValueType + " " + i.DataName + " " + i.DataType + " " + i.DataValue));
@@ -141,7 +143,7 @@ namespace MT4.Tests
         [Fact]
         public void DefaultValueAndParameterDataTypeFollowTheDataType()
         {
-            Assert.Equal(new[] { "0", "0", "false", "string", "Black", "" }, new[] { "int", "double", "bool", "string", "color", "void" }.Select(Platform.DefaultValue));
+            Assert.Equal(new[] { "0", "0", "false", "\"\"", "Black", "" }, new[] { "int", "double", "bool", "string", "color", "void" }.Select(Platform.DefaultValue));
             Assert.Equal(new[] { PlatformEnum.ParamterDataType.Integer, PlatformEnum.ParamterDataType.Boolean, PlatformEnum.ParamterDataType.DateTime, PlatformEnum.ParamterDataType.Double },
                 new[] { "int", "boolean", "datetime", "double" }.Select(Platform.GetParameterDataType).ToArray());
         }

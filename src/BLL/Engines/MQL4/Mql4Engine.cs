@@ -467,6 +467,7 @@ namespace BLL.Engines
                         break;
                 }
                 code += mqlMessage.MqlPost;
+                AddRange(mqlMessage.Dependencies);
             }
             mqlList.AddRange(code.Split('\n'));
         }

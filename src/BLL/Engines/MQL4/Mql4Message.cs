@@ -98,12 +98,12 @@ namespace BLL.Engines.Mql4
                 {
                     case "this.m_cmData.CheckBoxThisValue":
                         string messageValue = GetMessageElementValue();
-                        mql += outputString + " = StringConcatenate(" + outputString + "," + messageValue + ",\n);\n";
+                        mql += outputString + " = StringConcatenate(" + outputString + "," + messageValue + ");\n";
                         mql += "Print(" + messageValue + ");\n";
                         break;
                     case "this.m_cmData.CheckBoxLastError":
                         string lastError = "\"LastError: \",ErrorDescription(GetLastError())";
-                        mql += outputString + " = StringConcatenate(" + outputString + "," + lastError + ",\n);\n";
+                        mql += outputString + " = StringConcatenate(" + outputString + "," + lastError + ");\n";
                         mql += "Print(" + lastError + ");\n";
                         break;
                     case "this.m_cmOutput.CheckBoxJournal":
@@ -134,7 +134,7 @@ namespace BLL.Engines.Mql4
                                                      .Select(m => m.MessageData)
                                                      .FirstOrDefault().Trim();
 
-                        string quantityVar = GetVariableName(m_element.Name + "_si_notify_count", false);
+                        string quantityVar = GetVariableName(m_element.Name + "_si_notify_count", false, "integer");
 
                         mql += "if( " + quantityVar + " < " + count + ")\n{\n";
                         /// notify
@@ -147,7 +147,7 @@ namespace BLL.Engines.Mql4
             return mql;
         }
 
-        private string GetVariableName( string basename, bool global = false )
+        private string GetVariableName( string basename, bool global = false, string dataType = "string" )
         {
             string name = "";
 
@@ -158,7 +158,7 @@ namespace BLL.Engines.Mql4
                 name = Mql4Utils.GetNextName( basename );
 
 
-            Mql4Variable var = new Mql4Variable(new dtoVariable() { Name = name, DataType = "string", Type = "variable", ElementGuid = Guid.NewGuid().ToString(), VarType = "global" });
+            Mql4Variable var = new Mql4Variable(new dtoVariable() { Name = name, DataType = dataType, Value = "", DefaultValue = "", Type = "variable", ElementGuid = Guid.NewGuid().ToString(), VarType = "global" });
             this.m_dependencies.Add( var );
 
             return name;

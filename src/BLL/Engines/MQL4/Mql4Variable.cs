@@ -48,7 +48,7 @@ namespace BLL.Engines.Mql4
                         {
                             return Declaration;
                         }
-                        return _declaration + " = \"" + DefaultValue + "\";";
+                        return _declaration + " = \"" + DefaultValue.Trim('"') + "\";";
                     }
                 }
             }
@@ -148,7 +148,7 @@ namespace BLL.Engines.Mql4
                         }
                         else if (m_variable.Offset.Action.Contains("*"))
                         {
-                            value = "( " + m_variable.Value;
+                            value = m_variable.Value + " * ( " + m_variable.Offset.OffsetValue;
                         }
 
                         // points apply
@@ -231,7 +231,7 @@ namespace BLL.Engines.Mql4
                     case "boolean":
                         return "false";
                     case "string":
-                        return "string";
+                        return "\"\"";
                     case "color":
                         return "Black";
                     case "datetime":

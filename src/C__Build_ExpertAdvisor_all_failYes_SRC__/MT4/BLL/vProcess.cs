@@ -19,8 +19,9 @@ namespace BLL
 
                 var proc = Process.Start(si);
                 
+                var stderrTask = proc.StandardError.ReadToEndAsync();
                 stdout = proc.StandardOutput.ReadToEnd();
-                stderr = proc.StandardError.ReadToEnd();
+                stderr = stderrTask.Result;
                 stdout = stdout + stderr;
                 proc.WaitForExit();
                 log += compiler + " " + si.Arguments;

@@ -93,7 +93,7 @@ namespace BLL
 
         public void LoadFromIdfFile(string fullpathfilename)
         {
-            System.Windows.Forms.MessageBox.Show("Load Idf " + fullpathfilename);
+            Utils.Log("Load Idf " + fullpathfilename);
             try
             {
 

@@ -13,6 +13,7 @@ namespace BLL
     {
         private static List<uxDtoChooseItem> _list = new List<uxDtoChooseItem>();
         private static List<List<uxDtoChooseItem>> _choose_lists = new List<List<uxDtoChooseItem>>(); 
+        private static string _choose_lists_system;
 
         public class OrderedList<T> : List<T>
         {
@@ -172,7 +173,9 @@ namespace BLL
         /// </summary>
         public List<List<uxDtoChooseItem>> GetAllChooseLists(string systemGuid)
         {
-            if (_choose_lists.Count > 0) return _choose_lists;
+            if (_choose_lists.Count > 0 && _choose_lists_system == systemGuid) return _choose_lists;
+            _choose_lists = new List<List<uxDtoChooseItem>>();
+            _choose_lists_system = systemGuid;
            
             //Variables
             using (var dal = new PlatformDAL<Variable>())

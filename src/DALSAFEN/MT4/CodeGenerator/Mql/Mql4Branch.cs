@@ -127,7 +127,7 @@ namespace BLL.Engines.Mql4
 
             if (condition.Operator.ToUpper() == "CROSS_UP" || condition.Operator.ToUpper() == "CROSS_DOWN")
             {
-                condMql += GetMqlCrossOver(condition);
+                condMql += openParenthesis + GetMqlCrossOver(condition) + closeParenthesis;
             }
             else
             {
@@ -259,7 +259,9 @@ namespace BLL.Engines.Mql4
                     if (funcDAL != null)
                     {
                         dtoFunction dtoFunc = new dtoFunction(funcDAL, "");
-                        dtoFunc.Parameters.Where(p => p.Name.ToLower() == "shift").FirstOrDefault().Value += "+1";
+                        var shiftParameter = dtoFunc.Parameters.Where(p => p.Name.ToLower() == "shift").FirstOrDefault();
+                        if (shiftParameter != null)
+                            shiftParameter.Value += "+1";
                         dtoFunc.ReturnType = "void";
                         Mql4Function mqlFunc = new Mql4Function(dtoFunc);
                         second = mqlFunc.Call.Replace(";", ""); // strip off terminating ;
