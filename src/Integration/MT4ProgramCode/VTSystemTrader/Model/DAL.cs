@@ -44,6 +44,7 @@ namespace MT4.Model
             catch (Exception ex)
             {
                 BLL.Utils.Log(ex);
+                throw;
             }
         }
 
@@ -60,6 +61,7 @@ namespace MT4.Model
             catch (Exception ex)
             {
                 BLL.Utils.Log(ex);
+                throw;
             }
 
         }
@@ -93,6 +95,7 @@ namespace MT4.Model
             catch (Exception ex)
             {
                 BLL.Utils.Log(ex);
+                throw;
             }
 
 
