@@ -59,20 +59,11 @@ namespace BLL
 
             _buildForm=new BLL.Forms.form_Build(steps, autoClose);
 
-            if (_buildForm.ShowDialog()==DialogResult.OK)
-            {
-
-            }
-            else
-            {
-
-            }
+            _buildForm.ShowDialog();
 
              _shellService.Log(_T("build"), _buildForm.Log);
 
-             var errCount = _buildForm.ErrorCount;
-
-             return errCount;
+             return _buildForm.ErrorCount;
         }
 
         /// <summary>
@@ -128,19 +119,17 @@ namespace BLL
 
                             if (_drawings!=null)
                         {
-                                var fx = _drawings.Where(i => i.EntryPoint).FirstOrDefault();
+                                var entry = _drawings.Where(i => i.EntryPoint).FirstOrDefault();
 
-                                if (fx!=null)
+                                if (entry!=null)
                                 {
-                                    var f = fx;
-
-                                    f.BuildNumber = f.BuildNumber + 1;
+                                    entry.BuildNumber = entry.BuildNumber + 1;
 
                                     config.SaveChanges();
 
                                     if (string.IsNullOrEmpty(_shellService.SelectedSystemGuid))
                                     {
-                                        var res = MessageBox.Show("SelectedSystem is null");
+                                        MessageBox.Show("SelectedSystem is null");
                                         return;
                                     }
                                 }
@@ -154,8 +143,7 @@ namespace BLL
                             if (drawing.DrawingXml != null && drawing.DrawingXml.Length == 0) continue;
 
                             // note there are no sub-steps here
-                            var tempProgress = new BuildProgress { Status = _T("Found") + ":" + drawing.Name + Environment.NewLine, Step = step.Step + 1 >= step.Step + step.StepRange ? step.Step : step.Step++ };
-                            progress.Report(tempProgress);
+                            progress.Report(new BuildProgress { Status = _T("Found") + ":" + drawing.Name + Environment.NewLine, Step = step.Step + 1 >= step.Step + step.StepRange ? step.Step : step.Step++ });
                         }
 
                         break;
@@ -175,8 +163,7 @@ namespace BLL
 
                             _xmlList.Add(new XmlData() {  Name = drawing.Name, Guid = drawing.ElementGuid, Xml = xmlEngine.GetXml(new dtoFunction().Set(drawing)) });
 
-                            var tempProgress = new BuildProgress { Status = _T("XML Generated") + ":" + drawing.Name + Environment.NewLine , Step=step.Step+1 >= step.Step+step.StepRange? step.Step: step.Step++ };
-                            progress.Report(tempProgress);
+                            progress.Report(new BuildProgress { Status = _T("XML Generated") + ":" + drawing.Name + Environment.NewLine , Step=step.Step+1 >= step.Step+step.StepRange? step.Step: step.Step++ });
                         }
 
                         break;
@@ -193,9 +180,7 @@ namespace BLL
                             _itlTable.Add(xml.Guid, itlEngine.GetItlList(xml.Xml));
 
                             // note there are no sub-steps here
-                            var tempProgress = new BuildProgress { Status = _T("XML Generated") + ":" + xml.Name + Environment.NewLine, Step= step.Step + 1 >= step.Step + step.StepRange ? step.Step : step.Step++ };
-
-                            progress.Report(tempProgress);
+                            progress.Report(new BuildProgress { Status = _T("XML Generated") + ":" + xml.Name + Environment.NewLine, Step= step.Step + 1 >= step.Step + step.StepRange ? step.Step : step.Step++ });
 
                         }
 

@@ -24,11 +24,9 @@ namespace BLL
 
                     foreach (var file in files)
                     {
-                        var name = Path.GetFileNameWithoutExtension(file);
-
                         var drawing = new dtoFunction(Guid.NewGuid().ToString(), "icustom");
 
-                        drawing.Name = name;
+                        drawing.Name = Path.GetFileNameWithoutExtension(file);
                         drawing.FunctionTypeType = "function-icustom";
                         drawing.LibraryFunctionName = "icustom";
                         drawing.bAllowClone = true;
@@ -74,8 +72,7 @@ namespace BLL
                     {
                         foreach (dtoFunction dto in list)
                         {
-                            var mm = new Model.Function().Set(dto);
-                            config.Table.Add(mm);
+                            config.Table.Add(new Model.Function().Set(dto));
                         }
 
                         config.SaveChanges();

@@ -12,8 +12,8 @@ namespace BLL
     public class ListBuilder : IListBuilder
     {
         private static List<uxDtoChooseItem> _list = new List<uxDtoChooseItem>();
-        private static List<List<uxDtoChooseItem>> _choose_lists = new List<List<uxDtoChooseItem>>(); 
-        private static string _choose_lists_system;
+        private static List<List<uxDtoChooseItem>> _chooseLists = new List<List<uxDtoChooseItem>>(); 
+        private static string _chooseListsSystem;
 
         public class OrderedList<T> : List<T>
         {
@@ -23,40 +23,40 @@ namespace BLL
         #region functions for designer
         public List<TreeView> GetTreeViewMenus()
         {
-            List<TreeView> _menuItems = null;
+            List<TreeView> menuItems = null;
 
             using (var dal = new ConfigDAL<TreeView>())
             {
                 var items =
                     dal.Table.Where(i => i.Lang == Program.Culture)
                         .ToList();
-                _menuItems =
+                menuItems =
                     items.Where(t => t.GroupName.Equals("function"))
                         .OrderBy(t => t.DisplayOrder)
                         .ToList();
 
             }
 
-            return _menuItems;
+            return menuItems;
         }
 
         public List<uxDtoTreeView> GetTreeViewMenusUxDto()
         {
-            List<TreeView> _menuItems = null;
+            List<TreeView> menuItems = null;
 
             using (var dal = new ConfigDAL<TreeView>())
             {
                 var items =
                    dal.Table.Where(i => i.Lang == Program.Culture)
                        .ToList();
-                _menuItems =
+                menuItems =
                     items.Where(t => t.GroupName.Equals("function"))
                         .OrderBy(t => t.DisplayOrder)
                         .ToList();
             }
 
             var ux = new List<uxDtoTreeView>();
-            foreach (var item in _menuItems)
+            foreach (var item in menuItems)
             {
                 var tree = new uxDtoTreeView();
                 Utils.Set(item, ref tree);
@@ -73,31 +73,31 @@ namespace BLL
         /// </summary>
         public List<List<uxDtoChooseItem>> GetChooseLists(string guid, string drawingGuid)
         {
-            var rs = new List < List < uxDtoChooseItem>>();
+            var chooseLists = new List < List < uxDtoChooseItem>>();
             
 
             using (var dal = new PlatformDAL<Variable>())
             {
-                var var = dal.Table.FirstOrDefault(el => el.ElementGuid == guid);
-                if (var != null)
+                var variable = dal.Table.FirstOrDefault(el => el.ElementGuid == guid);
+                if (variable != null)
                 {
                     //1. all local
-                    var vars = dal.Table.Where(el => el.DataType == var.DataType && el.Category != "").ToList();
+                    var vars = dal.Table.Where(el => el.DataType == variable.DataType && el.Category != "").ToList();
                     if (vars.Count() > 0)
                     {
-                        var list1 = new List<string>();
-                        var tt1 = new List<uxDtoChooseItem>();
+                        var names = new List<string>();
+                        var items = new List<uxDtoChooseItem>();
                         foreach (var v in vars)
                         {
-                            if (list1.Contains(v.Name)) continue;
-                            list1.Add(v.Name);
-                            tt1.Add(new uxDtoChooseItem { ListName = "All", Name = v.Name, Type = v.DataType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 5 });
+                            if (names.Contains(v.Name)) continue;
+                            names.Add(v.Name);
+                            items.Add(new uxDtoChooseItem { ListName = "All", Name = v.Name, Type = v.DataType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 5 });
                         }
-                        rs.Add(tt1);
+                        chooseLists.Add(items);
                     }
 
                     Function func = null;
-                    if (var != null && drawingGuid != "")
+                    if (variable != null && drawingGuid != "")
                     {
                         //local variable names
                         using (var dao = new PlatformDAL<Function>())
@@ -112,59 +112,59 @@ namespace BLL
                         }
                     }
 
-                    var ename = var.Name;
-                    if (!string.IsNullOrWhiteSpace(var.EnumName)) ename = var.EnumName; //if enum name in var table, use it
+                    var enumName = variable.Name;
+                    if (!string.IsNullOrWhiteSpace(variable.EnumName)) enumName = variable.EnumName; //if enum name in var table, use it
 
-                    using (var dal8 = new ConfigDAL<Enumeration>())
+                    using (var enumDal = new ConfigDAL<Enumeration>())
                     {
-                        var ems = dal8.Table.Where(c => c.Name.StartsWith(ename)).OrderBy(c => c.DisplayOrder);
-                        if (ems.Count() > 0)
+                        var enums = enumDal.Table.Where(c => c.Name.StartsWith(enumName)).OrderBy(c => c.DisplayOrder);
+                        if (enums.Count() > 0)
                         {
-                            var list8 = new List<string>();
-                            var rr = new List<uxDtoChooseItem>();
-                            foreach (var em in ems)
+                            var values = new List<string>();
+                            var items = new List<uxDtoChooseItem>();
+                            foreach (var enumeration in enums)
                             {
-                                if (list8.Contains(em.Value)) continue;
-                                list8.Add(em.Value);
-                                rr.Add(new uxDtoChooseItem { ListName = var.EnumName, Name = em.Value, Type = var.DataType, Source = var.Platform, Author = var.Author, Tooltip = var.ToolTip, DisplayOrder = em.DisplayOrder.Value });
+                                if (values.Contains(enumeration.Value)) continue;
+                                values.Add(enumeration.Value);
+                                items.Add(new uxDtoChooseItem { ListName = variable.EnumName, Name = enumeration.Value, Type = variable.DataType, Source = variable.Platform, Author = variable.Author, Tooltip = variable.ToolTip, DisplayOrder = enumeration.DisplayOrder.Value });
                             }
-                            rs.Insert(0, rr);
+                            chooseLists.Insert(0, items);
 
                             //fix price type
-                            ems = dal8.Table.Where(c => c.Name == "prices").OrderBy(c => c.DisplayOrder);
-                            if (ems.Count() > 0)
+                            enums = enumDal.Table.Where(c => c.Name == "prices").OrderBy(c => c.DisplayOrder);
+                            if (enums.Count() > 0)
                             {
-                                list8 = new List<string>();
-                                rr = new List<uxDtoChooseItem>();
-                                foreach (var em in ems)
+                                values = new List<string>();
+                                items = new List<uxDtoChooseItem>();
+                                foreach (var enumeration in enums)
                                 {
-                                    if (list8.Contains(em.Value)) continue;
-                                    list8.Add(em.Value);
-                                    rr.Add(new uxDtoChooseItem { ListName = var.EnumName, Name = em.Value, Type = var.DataType, Source = var.Platform, Author = var.Author, Tooltip = var.ToolTip, DisplayOrder = em.DisplayOrder.Value });
+                                    if (values.Contains(enumeration.Value)) continue;
+                                    values.Add(enumeration.Value);
+                                    items.Add(new uxDtoChooseItem { ListName = variable.EnumName, Name = enumeration.Value, Type = variable.DataType, Source = variable.Platform, Author = variable.Author, Tooltip = variable.ToolTip, DisplayOrder = enumeration.DisplayOrder.Value });
                                 }
-                                rs.Insert(0, rr);
+                                chooseLists.Insert(0, items);
                             }
 
                             //Bar
-                            ems = dal8.Table.Where(c => c.Name == "bar").OrderBy(c => c.DisplayOrder);
-                            if (ems.Count() > 0)
+                            enums = enumDal.Table.Where(c => c.Name == "bar").OrderBy(c => c.DisplayOrder);
+                            if (enums.Count() > 0)
                             {
-                                list8 = new List<string>();
-                                rr = new List<uxDtoChooseItem>();
-                                foreach (var em in ems)
+                                values = new List<string>();
+                                items = new List<uxDtoChooseItem>();
+                                foreach (var enumeration in enums)
                                 {
-                                    if (list8.Contains(em.Value)) continue;
-                                    list8.Add(em.Value);
-                                    rr.Add(new uxDtoChooseItem { ListName = var.EnumName, Name = em.Value, Type = var.DataType, Source = var.Platform, Author = var.Author, Tooltip = var.ToolTip, DisplayOrder = em.DisplayOrder.Value });
+                                    if (values.Contains(enumeration.Value)) continue;
+                                    values.Add(enumeration.Value);
+                                    items.Add(new uxDtoChooseItem { ListName = variable.EnumName, Name = enumeration.Value, Type = variable.DataType, Source = variable.Platform, Author = variable.Author, Tooltip = variable.ToolTip, DisplayOrder = enumeration.DisplayOrder.Value });
                                 }
-                                rs.Insert(0, rr);
+                                chooseLists.Insert(0, items);
                             }
                         }  
                     }
                 }
             }
 
-            return rs;
+            return chooseLists;
         }
            
 
@@ -173,9 +173,9 @@ namespace BLL
         /// </summary>
         public List<List<uxDtoChooseItem>> GetAllChooseLists(string systemGuid)
         {
-            if (_choose_lists.Count > 0 && _choose_lists_system == systemGuid) return _choose_lists;
-            _choose_lists = new List<List<uxDtoChooseItem>>();
-            _choose_lists_system = systemGuid;
+            if (_chooseLists.Count > 0 && _chooseListsSystem == systemGuid) return _chooseLists;
+            _chooseLists = new List<List<uxDtoChooseItem>>();
+            _chooseListsSystem = systemGuid;
            
             //Variables
             using (var dal = new PlatformDAL<Variable>())
@@ -184,14 +184,14 @@ namespace BLL
                 if (vars.Count() > 0)
                 {
                     var list = new List<string>();
-                    var itms = new List<uxDtoChooseItem>();
+                    var items = new List<uxDtoChooseItem>();
                     foreach (var v in vars)
                     {
                         if (list.Contains(v.Name)) continue;
                         list.Add(v.Name);
-                        itms.Add(new uxDtoChooseItem { ListName = _T("Variables") , Name = v.Name, Type = v.DataType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 10 });
+                        items.Add(new uxDtoChooseItem { ListName = _T("Variables") , Name = v.Name, Type = v.DataType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 10 });
                     }
-                    _choose_lists.Add(itms);
+                    _chooseLists.Add(items);
                 }
             }
 
@@ -201,67 +201,67 @@ namespace BLL
                 var functions = dal.Table.Where(el => el.SystemGuid == systemGuid).ToList();
                 if (functions.Count() > 0)
                 {
-                    var list2 = new List<string>();
-                    var list3 = new List<uxDtoChooseItem>();
+                    var names = new List<string>();
+                    var items = new List<uxDtoChooseItem>();
                     foreach (var v in functions)
                     {
-                        if (list2.Contains(v.Name)) continue;
-                        list2.Add("_"+v.Name);
-                        list3.Add(new uxDtoChooseItem { ListName = _T("Functions"), Name = v.Name, Type = v.ReturnType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 20 });
+                        if (names.Contains(v.Name)) continue;
+                        names.Add("_"+v.Name);
+                        items.Add(new uxDtoChooseItem { ListName = _T("Functions"), Name = v.Name, Type = v.ReturnType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 20 });
                     }
-                    _choose_lists.Add(list3);
+                    _chooseLists.Add(items);
                 }
             }
 
             //PickLists
             using (var dal = new ConfigDAL<Enumeration>())
             {
-                var confs2 = dal.Table.OrderBy(c => c.DisplayOrder);
-                if (confs2.Count() > 0)
+                var enumerations = dal.Table.OrderBy(c => c.DisplayOrder);
+                if (enumerations.Count() > 0)
                 {
-                    var list2 = new List<string>();
-                    var list3 = new List<uxDtoChooseItem>();
-                    foreach (var v in confs2)
+                    var names = new List<string>();
+                    var items = new List<uxDtoChooseItem>();
+                    foreach (var v in enumerations)
                     {
-                        if (list2.Contains(v.Value)) continue;
-                        list2.Add(v.Value);
-                        list3.Add(new uxDtoChooseItem { ListName = "PickList", Name = v.Value, Type = v.EnumType, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 30 });
+                        if (names.Contains(v.Value)) continue;
+                        names.Add(v.Value);
+                        items.Add(new uxDtoChooseItem { ListName = "PickList", Name = v.Value, Type = v.EnumType, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 30 });
                     }
-                    _choose_lists.Insert(0, list3);
+                    _chooseLists.Insert(0, items);
 
                     //fix price type
-                    confs2 = dal.Table.Where(c => c.Name == "prices").OrderBy(c => c.DisplayOrder);
-                    if (confs2.Count() > 0)
+                    enumerations = dal.Table.Where(c => c.Name == "prices").OrderBy(c => c.DisplayOrder);
+                    if (enumerations.Count() > 0)
                     {
-                        list2 = new List<string>();
-                        list3 = new List<uxDtoChooseItem>();
-                        foreach (var v in confs2)
+                        names = new List<string>();
+                        items = new List<uxDtoChooseItem>();
+                        foreach (var v in enumerations)
                         {
-                            if (list2.Contains(v.Value)) continue;
-                            list2.Add(v.Value);
-                            list3.Add(new uxDtoChooseItem { ListName = _T("Prices"), Name = v.Value, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 40 });
+                            if (names.Contains(v.Value)) continue;
+                            names.Add(v.Value);
+                            items.Add(new uxDtoChooseItem { ListName = _T("Prices"), Name = v.Value, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 40 });
                         }
-                        _choose_lists.Insert(0, list3);
+                        _chooseLists.Insert(0, items);
                     }
 
                     //Bar
-                    confs2 = dal.Table.Where(c => c.Name == "bar").OrderBy(c => c.DisplayOrder);
-                    if (confs2.Count() > 0)
+                    enumerations = dal.Table.Where(c => c.Name == "bar").OrderBy(c => c.DisplayOrder);
+                    if (enumerations.Count() > 0)
                     {
-                        list2 = new List<string>();
-                        list3 = new List<uxDtoChooseItem>();
-                        foreach (var v in confs2)
+                        names = new List<string>();
+                        items = new List<uxDtoChooseItem>();
+                        foreach (var v in enumerations)
                         {
-                            if (list2.Contains(v.Value)) continue;
-                            list2.Add(v.Value);
-                            list3.Add(new uxDtoChooseItem { ListName = _T("Bar"), Name = v.Value, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 50 });
+                            if (names.Contains(v.Value)) continue;
+                            names.Add(v.Value);
+                            items.Add(new uxDtoChooseItem { ListName = _T("Bar"), Name = v.Value, Source = "dalsafen", Author = "dalsafen", Tooltip = v.Name, DisplayOrder = 50 });
                         }
-                        _choose_lists.Insert(0, list3);
+                        _chooseLists.Insert(0, items);
                     }
                 }  
             }
             
-            return _choose_lists;
+            return _chooseLists;
         }
 
         public List<string> GetAutoCompleteList(string guid)
@@ -273,7 +273,7 @@ namespace BLL
 
         public List<string> GetParameterEnumeration(string enumName, string functionName, string parameterName, string dataType)
         {
-            var rs = new List<string>();
+            var values = new List<string>();
 
             using (var dal = new ConfigDAL<Enumeration>())
             {
@@ -285,7 +285,7 @@ namespace BLL
                 {
                     foreach (var conf in confs)
                     {
-                        if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                        if (!values.Contains(conf.Value)) values.Add(conf.Value);
                     }
                 }
                 else
@@ -296,7 +296,7 @@ namespace BLL
                     {
                         foreach (var conf in confs)
                         {
-                            if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                            if (!values.Contains(conf.Value)) values.Add(conf.Value);
                         }
                     }
                     else
@@ -307,7 +307,7 @@ namespace BLL
                         {
                             foreach (var conf in confs)
                             {
-                                if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                                if (!values.Contains(conf.Value)) values.Add(conf.Value);
                             }
                         }
                         else
@@ -318,7 +318,7 @@ namespace BLL
                             {
                                 foreach (var conf in confs)
                                 {
-                                    if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                                    if (!values.Contains(conf.Value)) values.Add(conf.Value);
                                 }
                             }
                         }
@@ -327,7 +327,7 @@ namespace BLL
 
             }
 
-            if (rs.Count == 0)
+            if (values.Count == 0)
             {
                 using (var dal = new PlatformDAL<Variable>())
                 {
@@ -337,19 +337,19 @@ namespace BLL
                     {
                         foreach (var v in vars)
                         {
-                            if (!rs.Contains(v.Name)) rs.Add(v.Name);
+                            if (!values.Contains(v.Name)) values.Add(v.Name);
                         }
                     }
                 }
             }
             
 
-            return rs;
+            return values;
         }
 
         public List<string> GetParameterAutoComplete(string enumName, string functionName, string parameterName, string dataType)
         {
-            var rs = new List<string>();
+            var values = new List<string>();
 
             using (var dal = new ConfigDAL<Enumeration>())
             {
@@ -359,7 +359,7 @@ namespace BLL
                 {
                     foreach (var conf in confs)
                     {
-                        if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                        if (!values.Contains(conf.Value)) values.Add(conf.Value);
                     }
                 }
 
@@ -368,7 +368,7 @@ namespace BLL
                 {
                     foreach (var conf in confs)
                     {
-                        if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                        if (!values.Contains(conf.Value)) values.Add(conf.Value);
                     }
                 }
 
@@ -377,7 +377,7 @@ namespace BLL
                 {
                     foreach (var conf in confs)
                     {
-                        if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                        if (!values.Contains(conf.Value)) values.Add(conf.Value);
                     }
                 }
 
@@ -386,7 +386,7 @@ namespace BLL
                 {
                     foreach (var conf in confs)
                     {
-                        if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                        if (!values.Contains(conf.Value)) values.Add(conf.Value);
                     }
                 }
             }
@@ -401,48 +401,48 @@ namespace BLL
                     {
                         foreach (var v in vars)
                         {
-                            if (!rs.Contains(v.Name)) rs.Add(v.Name);
+                            if (!values.Contains(v.Name)) values.Add(v.Name);
                         }
                     }
                 }
             }
 
-            return rs;
+            return values;
         }
 
         public List<string> GetEnumeration(string guid)
         {
-            var rs = new List<string>();
+            var values = new List<string>();
 
             using (var dal = new PlatformDAL<Variable>())
             {
-                var var = dal.Table.FirstOrDefault(el => el.ElementGuid == guid);
-                if (var != null)
+                var variable = dal.Table.FirstOrDefault(el => el.ElementGuid == guid);
+                if (variable != null)
                 {
-                    string ename = var.Name;
+                    string enumName = variable.Name;
                     using (var dal2 = new ConfigDAL<Enumeration>())
                     {
-                        var confs8 = dal2.Table.Where(c => c.Name == ename).OrderBy(c => c.DisplayOrder).ToList();
-                        if (confs8.Count() > 0)
+                        var confs = dal2.Table.Where(c => c.Name == enumName).OrderBy(c => c.DisplayOrder).ToList();
+                        if (confs.Count() > 0)
                         {
-                            foreach (var conf in confs8)
+                            foreach (var conf in confs)
                             {
-                                if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                                if (!values.Contains(conf.Value)) values.Add(conf.Value);
                             }
                         }
                     }
-                    var vars = dal.Table.Where(el => el.DataType == var.DataType && el.Category == "").ToList();
+                    var vars = dal.Table.Where(el => el.DataType == variable.DataType && el.Category == "").ToList();
                     if (vars.Count() > 0)
                     {
                         foreach (var v in vars)
                         {
-                            if (!rs.Contains(v.Name)) rs.Add(v.Name);
+                            if (!values.Contains(v.Name)) values.Add(v.Name);
                         }
                     }
                 }
             }
 
-            return rs;
+            return values;
         }
 
         /// <summary>
@@ -450,24 +450,24 @@ namespace BLL
         /// </summary>
         public List<string> GetEnumerationByName(string name)
         {
-            var rs = new List<string>();
+            var values = new List<string>();
 
             using (var dal = new PlatformDAL<Variable>())
             {
                 using (var dal2 = new ConfigDAL<Enumeration>())
                 {
-                    var confs8 = dal2.Table.Where(c => c.Name == name).OrderBy(c => c.DisplayOrder).ToList();
-                    if (confs8.Count() > 0)
+                    var confs = dal2.Table.Where(c => c.Name == name).OrderBy(c => c.DisplayOrder).ToList();
+                    if (confs.Count() > 0)
                     {
-                        foreach (var conf in confs8)
+                        foreach (var conf in confs)
                         {
-                            if (!rs.Contains(conf.Value)) rs.Add(conf.Value);
+                            if (!values.Contains(conf.Value)) values.Add(conf.Value);
                         }
                     }
                 }
             }
 
-            return rs;
+            return values;
         }
 
         /// <summary>
@@ -475,23 +475,21 @@ namespace BLL
         /// </summary>
         public string GetEnumerationType(string name)
         {
-            string rs = "none";
-
-            var _list = new List<string>();
+            string type = "none";
 
             using (var dal = new PlatformDAL<Variable>())
             {
                 using (var dal2 = new ConfigDAL<Enumeration>())
                 {
-                    var confs8 = dal2.Table.Where(c => c.Name == name).OrderBy(c => c.DisplayOrder).ToList();
-                    if (confs8.Count() > 0)
+                    var confs = dal2.Table.Where(c => c.Name == name).OrderBy(c => c.DisplayOrder).ToList();
+                    if (confs.Count() > 0)
                     {
-                        rs = confs8.ElementAt(0).EnumType;
+                        type = confs.ElementAt(0).EnumType;
                     }
                 }
             }
 
-            return rs;
+            return type;
         }
 
         /// <summary>
@@ -499,7 +497,7 @@ namespace BLL
         /// </summary>
         public List<uxDtoChooseItem> GetAllEnumerations(bool refresh = false)
         {
-            if (_list.Count == 0 || refresh == true)
+            if (_list.Count == 0 || refresh)
             {
                 _list.Clear();
 
@@ -508,9 +506,9 @@ namespace BLL
                     var names = dal.Table.Select(e => e.Name).Distinct().ToList();
                     foreach (var enumName in names)
                     {
-                        var confs8 = dal.Table.Where(e => e.Name == enumName).OrderBy(c => c.DisplayOrder).ToList();
+                        var confs = dal.Table.Where(e => e.Name == enumName).OrderBy(c => c.DisplayOrder).ToList();
 
-                        foreach (var i in confs8)
+                        foreach (var i in confs)
                         {
                             _list.Add(new uxDtoChooseItem { ListName = i.Name, Name = i.Value, UserValue = i.UserValue, Source = i.EnumType, DisplayOrder = i.DisplayOrder.Value });
                         }
@@ -528,8 +526,8 @@ namespace BLL
                 using (var dal = new ConfigDAL<Enumeration>())
                 {
                     string name = list.Select(i => i.ListName).FirstOrDefault();
-                    var confs8 = dal.Table.Where(i => i.Name == name).ToList();
-                    foreach (var conf in confs8)
+                    var confs = dal.Table.Where(i => i.Name == name).ToList();
+                    foreach (var conf in confs)
                     {
                         if (conf.EnumType.ToLower() != "user")
                         {

@@ -40,9 +40,7 @@ namespace BLL
 
 				}
 			}
-			var ok = true;
-
-			return ok;
+			return true;
 		}
         /// <summary>
         /// 

@@ -145,14 +145,14 @@ namespace Interface
 
         public void LoadFromIdfFile(string fullpathfilename)
         {
-            var xmlLoader = new BLL.CustomIndicators();
-            xmlLoader.LoadFromIdfFile(fullpathfilename);
+            var customIndicators = new BLL.CustomIndicators();
+            customIndicators.LoadFromIdfFile(fullpathfilename);
         }
 
         public List<uxDtoFunction> GetAllCustomIndicators(string path)
         {
-            var xmlLoader = new BLL.CustomIndicators();
-            return ProgramMain.Program.Mapper.Map<List<uxDtoFunction>>(xmlLoader.LoadAll(path));
+            var customIndicators = new BLL.CustomIndicators();
+            return ProgramMain.Program.Mapper.Map<List<uxDtoFunction>>(customIndicators.LoadAll(path));
         }
 
         public void OpenWebPage(string url)
@@ -196,14 +196,12 @@ namespace Interface
 
         public string GetPlatformTextExtension()
         {
-            var engine = new MT4.Engines.Mq4Properties();
-            return engine.TextExtension;
+            return new MT4.Engines.Mq4Properties().TextExtension;
         }
 
         public string GetPlatformBinaryExtension()
         {
-            var engine = new MT4.Engines.Mq4Properties();
-            return engine.BinaryExtension;
+            return new MT4.Engines.Mq4Properties().BinaryExtension;
         }
 
         public string GetProductAndFolderName()
@@ -288,7 +286,7 @@ namespace Interface
 
         public string GetFolderSqlLangauage()
         {
-            return Folder.SqlLangauage;
+            return Folder.SqlLanguage;
         }
 
         public string GetFolderSqlPlatform()

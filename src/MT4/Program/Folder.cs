@@ -87,7 +87,7 @@ namespace ProgramMain
         public static string Tools = GetPath("tools");
         public static string SqlPlatform = DatabaseFolder;
         public static string SqlConfiguration = DatabaseFolder;
-        public static string SqlLangauage = DatabaseFolder;
+        public static string SqlLanguage = DatabaseFolder;
         public static string Translations = GetPath("translations");
     }
 

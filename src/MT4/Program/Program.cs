@@ -123,14 +123,14 @@ namespace ProgramMain
                 BLL.Options options = new BLL.Options();
 
                 //Set Compiler
-                string MT4 = "";
+                string compiler = "";
                 string[] files = Directory.GetFiles(System.IO.Path.Combine(Folder.Base, "tools"), "mql.exe");
-                if (files != null && files.Count() > 0) MT4 = files[0];
-                if (System.IO.File.Exists(MT4))
+                if (files != null && files.Count() > 0) compiler = files[0];
+                if (System.IO.File.Exists(compiler))
                 {
                     string path = options.GetValue("Compiler");
                     if (string.IsNullOrEmpty(path) || System.IO.File.Exists(path) == false)
-                        options.SetValue("Compiler", MT4, true);
+                        options.SetValue("Compiler", compiler, true);
                 }
 
                 //Set Include
