@@ -36,7 +36,7 @@ namespace BLL
         {
             get
             {
-                MT4.Model.HowTo model = new MT4.Model.HowTo {
+                return new MT4.Model.HowTo {
                     Title=Title,
                     Tag=Tag ,  
                     ToolTip=ToolTip  ,
@@ -47,8 +47,6 @@ namespace BLL
                     Image=Image,
                     Lang=Lang
                 };
-                 
-                return model ;
             }
         }
     }

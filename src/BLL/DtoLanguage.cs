@@ -13,12 +13,12 @@ namespace BLL
     /// <summary>
     /// Fills this Dto object from a Language
     /// </summary>
-    public dtoLanguage Set(MT4.Model.Language Language)
+    public dtoLanguage Set(MT4.Model.Language language)
     {
-        Name = Language.Name;
-        Icon = Language.Icon;
-        DisplayOrder = Language.DisplayOrder.Value;
-        Lang = Language.Lang;
+        Name = language.Name;
+        Icon = language.Icon;
+        DisplayOrder = language.DisplayOrder.Value;
+        Lang = language.Lang;
         return this;
     }
 

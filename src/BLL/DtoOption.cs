@@ -42,7 +42,7 @@ namespace  BLL
             get
             {
 
-                MT4.Model.UserOption model = new MT4.Model.UserOption
+                return new MT4.Model.UserOption
                 {
                     Name = Name,
                     DisplayName = DisplayName,
@@ -57,8 +57,6 @@ namespace  BLL
                     ToolTip=ToolTip ,
                     DefaultValue=DefaultValue,
                 };
-
-                return model;
             }
         }
 

@@ -21,9 +21,9 @@ namespace BLL
         var dtoLst = new List<dtoLanguage>();
         try
         {
-            using (var SL = new MT4.Model.ConfigDAL<MT4.Model.Language>())
+            using (var dal = new MT4.Model.ConfigDAL<MT4.Model.Language>())
             {
-                dtoLst = SL.Table.Where(o => o.DisplayOrder > 0).OrderBy(o => o.DisplayOrder).ToList().ConvertAll(x => new dtoLanguage().Set(x));
+                dtoLst = dal.Table.Where(o => o.DisplayOrder > 0).OrderBy(o => o.DisplayOrder).ToList().ConvertAll(x => new dtoLanguage().Set(x));
             }
         }
         catch (Exception ex)
@@ -44,14 +44,13 @@ namespace BLL
         
         try
         {
-            using (var SL = new MT4.Model.ConfigDAL<MT4.Model.Language>())
+            using (var dal = new MT4.Model.ConfigDAL<MT4.Model.Language>())
             {
-                modelLst = SL.Table.Where(o => o.DisplayOrder > 0).OrderBy(o => o.DisplayOrder).ToList();
+                modelLst = dal.Table.Where(o => o.DisplayOrder > 0).OrderBy(o => o.DisplayOrder).ToList();
             }
             foreach (var m in modelLst)
             {
-                var dto = ProgramMain.Program.Mapper.Map<uxDtoLanguage>(m);
-                uxDtoLst.Add(dto);
+                uxDtoLst.Add(ProgramMain.Program.Mapper.Map<uxDtoLanguage>(m));
             }
         }
         catch (Exception ex)
@@ -64,9 +63,9 @@ namespace BLL
     public int GetIndex(string languageName)
     {
         var index = 0;
-        foreach (var Language in GetAll())
+        foreach (var language in GetAll())
         {
-            if (Language.Name.ToLower() == languageName.ToLower())
+            if (language.Name.ToLower() == languageName.ToLower())
                 break;
             index++;
         }
@@ -77,9 +76,9 @@ namespace BLL
     public int GetIndexByCulture(string lang)
     {
         var index = 0;
-        foreach (var Language in GetAll())
+        foreach (var language in GetAll())
         {
-            if (Language.Lang.ToLower() == lang.ToLower())
+            if (language.Lang.ToLower() == lang.ToLower())
                 break;
             index++;
         }
@@ -91,9 +90,9 @@ namespace BLL
     public int GetIndex(int displayOrder)
     {
         var index = 0;
-        foreach (var Language in GetAll())
+        foreach (var language in GetAll())
         {
-            if (Language.DisplayOrder == displayOrder)
+            if (language.DisplayOrder == displayOrder)
                 break;
             index++;
         }

@@ -609,12 +609,12 @@ namespace BLL
         public static void CreateExterns()
         {
             var guid = Program.SelectedSystemGuid;
-            var inputs = true.ToString();
+            var trueText = true.ToString();
             try
             {
                 using (var dal = new PlatformDAL<Variable>())
                 {
-                    foreach (var v in dal.Table.Where(v => v.SystemGuid == guid && v.bOnInputList == inputs && v.VarType != "parameter" && v.VarType != "end"))
+                    foreach (var v in dal.Table.Where(v => v.SystemGuid == guid && v.bOnInputList == trueText && v.VarType != "parameter" && v.VarType != "end"))
                         v.VarType = "extern";
                     dal.SaveChanges();
                 }

@@ -52,10 +52,6 @@ namespace MT4.Model
         {
             try
             {
-                var a = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Added).ToList();
-                var b = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Modified).ToList();
-                var c = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Deleted).ToList();
-
                 SaveChanges();
             }
             catch (Exception ex)
@@ -71,22 +67,19 @@ namespace MT4.Model
         {
             try
             {
-                var a = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Added).ToList();
-                var b = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Modified).ToList();
-                var c = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Deleted).ToList();
+                var modified = _context.ChangeTracker.Entries().Where(t => t.State == EntityState.Modified).ToList();
 
-                foreach (var x in b)
+                foreach (var entry in modified)
                 {
-                    if (x.Entity is Element)
+                    if (entry.Entity is Element)
                     {
-                        (x.Entity as Element).TimeStamp = DateTime.Now.ToString();
-                        if ( x.Entity is Variable )
+                        (entry.Entity as Element).TimeStamp = DateTime.Now.ToString();
+                        if ( entry.Entity is Variable )
                         {
-                            var var = (x.Entity as Variable);
-                            if (var.FunctionParameterGuid==null)
-                                var.FunctionParameterGuid = "_666_"
-
-;                        }
+                            var variable = (entry.Entity as Variable);
+                            if (variable.FunctionParameterGuid==null)
+                                variable.FunctionParameterGuid = "_666_";
+                        }
                     }
 
                 }

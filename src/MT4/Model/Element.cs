@@ -19,7 +19,7 @@ namespace MT4.Model
             Name = name;
             SystemName = systemName;
             SystemGuid = systemGuid;
-            Version = "1.0";
+            Version = BLL.Utils.ElementVersion;
             Platform = ProgramMain.Program.Platform.ToLower();
             Tag = new Tag() { ElementGuid = guid };
             

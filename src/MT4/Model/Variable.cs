@@ -27,7 +27,7 @@ namespace MT4.Model
             VarType = variable.VarType;
             DefaultValue = variable.DefaultValue;
             Value = variable.Value;
-            Category = variable.ParmCategory == null ? "" : variable.ParmCategory.ToString();
+            Category = variable.ParmCategory == null ? "" : variable.ParmCategory;
             bOnOpenTradeList = variable.bOnOpenTradeList.ToString();
             bOnInputList = variable.bOnInputList.ToString();
             EnumName = variable.EnumName;
@@ -48,7 +48,7 @@ namespace MT4.Model
             VarType = variable.VarType;
             DefaultValue = variable.DefaultValue;
             Value = variable.Value;
-            Category = variable.ParmCategory == null ? "" : variable.ParmCategory.ToString();
+            Category = variable.ParmCategory == null ? "" : variable.ParmCategory;
             bOnOpenTradeList = variable.bOnOpenTradeList.ToString();
             bOnInputList = variable.bOnInputList.ToString();
             EnumName = variable.EnumName;
