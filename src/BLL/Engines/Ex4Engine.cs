@@ -34,7 +34,7 @@ namespace BLL.Engines
         /// <returns></returns>
         public string Compile(string mql, ref string stdout, ref bool success)
         {
-            string tmp_mq4_filename = "";
+            string mq4FileName = "";
 
             success = false;
 
@@ -47,13 +47,13 @@ namespace BLL.Engines
                 if (string.IsNullOrEmpty(compiler))
                 {
                     Log(_T("Compiler value not defined. Go to") + " Configuration->Compiler", true);
-                    return tmp_mq4_filename;
+                    return mq4FileName;
                 }
 
                 if (!File.Exists(compiler))
                 {
                     Log(compiler + " " + _T("Compiler executable file not found. Go to") + " Configuration->Compiler", true);
-                    return tmp_mq4_filename;
+                    return mq4FileName;
                 }
 
                 string EAFolder = options.GetValue("platform");
@@ -69,9 +69,9 @@ namespace BLL.Engines
                     Log(_T("Platform not set. Saving file in") + ": " + EAFolder);
                 }
 
-                tmp_mq4_filename = Path.Combine(EAFolder, ProgramMain.Program.SelectedSystemName + ".mq4");
+                mq4FileName = Path.Combine(EAFolder, ProgramMain.Program.SelectedSystemName + ".mq4");
 
-                File.WriteAllText(tmp_mq4_filename, mql);
+                File.WriteAllText(mq4FileName, mql);
 
                 // Compiler parameters
                 string includefolder = "";
@@ -79,7 +79,7 @@ namespace BLL.Engines
 
                 if (!string.IsNullOrEmpty(opt_flags))
                 {
-                    includefolder = " /i:" + opt_flags; ;
+                    includefolder = " /i:" + opt_flags;
                 }
 
                 string compilerflags = "";
@@ -87,15 +87,15 @@ namespace BLL.Engines
                 
                 if (!string.IsNullOrEmpty(opt_flags))
                 {
-                    compilerflags = " " +  opt_flags; ;
+                    compilerflags = " " +  opt_flags;
                 }
 
                 // compile Start
                 string parameters = includefolder + compilerflags;
-                string error_stdout = "";
-                string error_out = "";
+                string stderr = "";
+                string log = "";
 
-                vProcess.Compile(compiler, parameters, tmp_mq4_filename, ref stdout, ref error_stdout, true, ref error_out);
+                vProcess.Compile(compiler, parameters, mq4FileName, ref stdout, ref stderr, true, ref log);
 
                 // Check for errors
                 string errortext = " : error ";
@@ -108,7 +108,7 @@ namespace BLL.Engines
                 Log(ex);
             }
 
-            return tmp_mq4_filename;
+            return mq4FileName;
         }
 
         /// <summary>

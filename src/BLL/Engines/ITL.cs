@@ -38,7 +38,7 @@ namespace BLL.Engines
         public string Value = string.Empty;
         public dtoElement Element = null;
       
-        public List<dtoElement> Dependecies = new List<dtoElement>();
+        public List<dtoElement> Dependencies = new List<dtoElement>();
 
         public string RowType = "none";    // Null/Var/Function
         public string LinkName = string.Empty;
@@ -66,36 +66,36 @@ namespace BLL.Engines
         /// <param name="itlLine"></param>
         public ItlData(string itlLine)
         {
-            string[] splited = itlLine.Split(ITL_DEFS.CSEP);
+            string[] parts = itlLine.Split(ITL_DEFS.CSEP);
 
-            if (splited.Count() < 2) return;
+            if (parts.Count() < 2) return;
 
-            Command = splited[0].Trim().ToLower();
-            Type = splited[1].Trim().ToLower();
+            Command = parts[0].Trim().ToLower();
+            Type = parts[1].Trim().ToLower();
 
             if (Type != "none" && Type != "row" && Type != "link")
                 Type = "element";
 
             if (Type == "row")
             {
-                if (splited.Count() > 2)
-                    RowType = splited[2].Trim().ToLower();
+                if (parts.Count() > 2)
+                    RowType = parts[2].Trim().ToLower();
             }
             else if (Type == "link")
             {
-                LinkName = splited[1].Trim().ToLower();
+                LinkName = parts[1].Trim().ToLower();
             }
             else // Element
             {
-                if (splited.Count() >= 4)
+                if (parts.Count() >= 4)
                 {
-                    Name = splited[2].Trim();
-                    Guid = splited[3].Trim();
+                    Name = parts[2].Trim();
+                    Guid = parts[3].Trim();
                 }
 
-                if (splited.Count() >= 5)
+                if (parts.Count() >= 5)
                 {
-                    if (splited[4].ToLower().Trim() == "entry")
+                    if (parts[4].ToLower().Trim() == "entry")
                         Entry = true;
                 }
             }
@@ -122,12 +122,12 @@ namespace BLL.Engines
                         ElementType = element.Type;
                         foreach(Dependency x in element.Dependencies)
                         {
-                            Element dependeny = pdal.Table.Where(el => el.ElementGuid == x.DependencyGuid).FirstOrDefault();
-                            if (dependeny != null)
+                            Element dependency = pdal.Table.Where(el => el.ElementGuid == x.DependencyGuid).FirstOrDefault();
+                            if (dependency != null)
                             {
                                 dtoElement d = new dtoElement("");
-                                d.Set(dependeny);
-                                Dependecies.Add(d);
+                                d.Set(dependency);
+                                Dependencies.Add(d);
                             }
                         }
                     }
@@ -152,10 +152,10 @@ namespace BLL.Engines
                     case "end":
                         using (PlatformDAL<Variable> pdal = new PlatformDAL<Variable>())
                         {
-                            Variable var = pdal.Table.Where(el => el.ElementGuid == Guid).FirstOrDefault();
+                            Variable variable = pdal.Table.Where(el => el.ElementGuid == Guid).FirstOrDefault();
 
-                            if (var != null)
-                                Element = new dtoVariable(var, var.ElementGuid);
+                            if (variable != null)
+                                Element = new dtoVariable(variable, variable.ElementGuid);
                         }
                         break;
                     case "system":
@@ -177,18 +177,18 @@ namespace BLL.Engines
                                 // If entry point is read from predefined library
                                 if (function.EntryPoint)
                                 {
-                                    MT4.Model.Function maybe = pdal.Table.Where(el => el.bEntryPoint > 0 && el.Author != "user").FirstOrDefault();
-                                    if (maybe != null)
+                                    MT4.Model.Function predefinedEntry = pdal.Table.Where(el => el.bEntryPoint > 0 && el.Author != "user").FirstOrDefault();
+                                    if (predefinedEntry != null)
                                     {
-                                        dtofunction.Name = maybe.Name;
-                                        dtofunction.ReturnType = maybe.ReturnType;
-                                        dtofunction.CodeType = maybe.CodeType;
-                                        if (maybe.Parameters != null && maybe.Parameters.Count > 0)
-                                            dtofunction.Parameters = maybe.Parameters.ToList().ConvertAll(x => new dtoVariable(x, ""));
+                                        dtofunction.Name = predefinedEntry.Name;
+                                        dtofunction.ReturnType = predefinedEntry.ReturnType;
+                                        dtofunction.CodeType = predefinedEntry.CodeType;
+                                        if (predefinedEntry.Parameters != null && predefinedEntry.Parameters.Count > 0)
+                                            dtofunction.Parameters = predefinedEntry.Parameters.ToList().ConvertAll(x => new dtoVariable(x, ""));
 
-                                        if (maybe.Dependencies != null && maybe.Dependencies.Count > 0)
+                                        if (predefinedEntry.Dependencies != null && predefinedEntry.Dependencies.Count > 0)
                                         {
-                                            foreach (MT4.Model.Dependency dependency in maybe.Dependencies)
+                                            foreach (MT4.Model.Dependency dependency in predefinedEntry.Dependencies)
                                             {
                                                 dtofunction.Dependencies.Add(new dtoDependency().Set(dependency));
                                             }
@@ -233,8 +233,6 @@ namespace BLL.Engines
         /// <returns></returns>
         public List<string> GetItlList(string xml)
         {
-            string LinkNumber = string.Empty;
-            string Name = string.Empty;
             Hashtable ecodetable = new Hashtable();
 
             List<string> lines = new List<string>();
@@ -269,7 +267,7 @@ namespace BLL.Engines
             catch (Exception ex)
             {
                 // When we catch invalid ecodes we provide extende log information               
-                int lln = -1;
+                int errorLine = -1;
                 int pos = -1;              
 
                 if (ex.Message.StartsWith("Invalid character in the given encoding"))
@@ -283,8 +281,7 @@ namespace BLL.Engines
                         end = ex.Message.IndexOf(',', start);
                         if (end > 0)
                         {
-                            string lnn = ex.Message.Substring(start, end - start).Trim();
-                            lln = Convert.ToInt32(lnn);
+                            errorLine = Convert.ToInt32(ex.Message.Substring(start, end - start).Trim());
                         }
                     }
 
@@ -296,24 +293,23 @@ namespace BLL.Engines
                         end = ex.Message.IndexOf('.', start);
                         if (end > 0)
                         {
-                            string p = ex.Message.Substring(start, end - start).Trim();
-                            pos = Convert.ToInt32(p);
+                            pos = Convert.ToInt32(ex.Message.Substring(start, end - start).Trim());
                             pos--; // Due to the XML pos begins with 0
                         }
                     }
                 }
   
                 string ch = string.Empty;
-                if (lln >= 0 && pos >= 0)
+                if (errorLine >= 0 && pos >= 0)
                 {
                     TextReader tr = new StreamReader(xml, true);
                     
                     int line = 1;
 
-                    while (line <= lln)
+                    while (line <= errorLine)
                     {
                         string strLine = tr.ReadLine();
-                        if (line == lln)
+                        if (line == errorLine)
                         {
                             if (pos < strLine.Length) ch = strLine[pos].ToString();
                             break;

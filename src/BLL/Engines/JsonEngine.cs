@@ -25,7 +25,7 @@ namespace BLL.Engines
                 MemoryStream ms = new MemoryStream();
                 ZipArchive archive = new ZipArchive(ms, ZipArchiveMode.Create);
 
-                System.Text.StringBuilder ManifestFile = new System.Text.StringBuilder();
+                System.Text.StringBuilder manifest = new System.Text.StringBuilder();
 
                 // Functions
                 List<UxDto.uxDtoFunction> functions = Utils.GetFunctions(systemGuid);
@@ -36,7 +36,7 @@ namespace BLL.Engines
                     byte[] fileContent = System.Text.Encoding.UTF8.GetBytes(json);
                     AddEntry(f.Type + "_" + f.ElementGuid + ".json", fileContent, archive);
 
-                    ManifestFile.AppendLine("function:" + f.Name + " FunctionTypeType: " + f.FunctionTypeType + " SystemName:" + f.SystemName + " Author:" + f.Author + " LibraryFunctionName:" + f.LibraryFunctionName + " ElementGuid:" + f.ElementGuid);
+                    manifest.AppendLine("function:" + f.Name + " FunctionTypeType: " + f.FunctionTypeType + " SystemName:" + f.SystemName + " Author:" + f.Author + " LibraryFunctionName:" + f.LibraryFunctionName + " ElementGuid:" + f.ElementGuid);
                 }
 
                 // Variables
@@ -48,7 +48,7 @@ namespace BLL.Engines
                     byte[] fileContent = System.Text.Encoding.UTF8.GetBytes(json);
                     AddEntry(v.Type + "_" + v.ElementGuid + ".json", fileContent, archive);
 
-                    ManifestFile.AppendLine("variable:" + v.Name + " VarType: " + v.VarType + " SystemName:" + v.SystemName + " DataType:" + v.DataType + " FunctionParameterGuid:" + v.FunctionParameterGuid);
+                    manifest.AppendLine("variable:" + v.Name + " VarType: " + v.VarType + " SystemName:" + v.SystemName + " DataType:" + v.DataType + " FunctionParameterGuid:" + v.FunctionParameterGuid);
                 }
 
                 // Logics
@@ -63,7 +63,7 @@ namespace BLL.Engines
                         byte[] fileContent = System.Text.Encoding.UTF8.GetBytes(json);
                         AddEntry(e.Type + "_" + e.ElementGuid + ".json", fileContent, archive);
 
-                        ManifestFile.AppendLine("logic:" + e.Name + " SystemName:" + e.SystemName);
+                        manifest.AppendLine("logic:" + e.Name + " SystemName:" + e.SystemName);
 
                     }
                 }
@@ -71,21 +71,21 @@ namespace BLL.Engines
                 // Managers
                 List<UxDto.uxDtoManager> managers = Utils.GetManagers(systemGuid);
 
-                foreach (UxDto.uxDtoManager d in managers)
+                foreach (UxDto.uxDtoManager manager in managers)
                 {
-                    string ElementType = d.Element.Type.ToLower().Trim();
+                    string ElementType = manager.Element.Type.ToLower().Trim();
                     if (ElementType == "manager")
                     {
-                        string json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(d);
+                        string json = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(manager);
                         byte[] fileContent = System.Text.Encoding.UTF8.GetBytes(json);
-                        AddEntry(ElementType + "_" + d.ElementGuid + ".json", fileContent, archive);
+                        AddEntry(ElementType + "_" + manager.ElementGuid + ".json", fileContent, archive);
 
-                        ManifestFile.AppendLine("manager:" + d.Element.Name + " ManagerTypeType:" + d.ManagerTypeType + " SystemName:" + d.Element.SystemName);
+                        manifest.AppendLine("manager:" + manager.Element.Name + " ManagerTypeType:" + manager.ManagerTypeType + " SystemName:" + manager.Element.SystemName);
 
                     }
                 }
 
-                byte[] txtContent = System.Text.Encoding.UTF8.GetBytes(ManifestFile.ToString());
+                byte[] txtContent = System.Text.Encoding.UTF8.GetBytes(manifest.ToString());
                 AddEntry("manifest.txt", txtContent, archive);
 
                 // End & Save

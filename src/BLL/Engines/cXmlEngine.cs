@@ -92,37 +92,37 @@ namespace BLL.Engines
                 return;
             }
 
-            dtoElement Element = null;
-            using (PlatformDAL<MT4.Model.Element> ele = new PlatformDAL<MT4.Model.Element>())
+            dtoElement element = null;
+            using (PlatformDAL<MT4.Model.Element> pdal = new PlatformDAL<MT4.Model.Element>())
             {
                 string guid = seed.Tag.ToString();
                 if (seed.Tag is uxDtoTagType)
                     guid = (seed.Tag as uxDtoTagType).ElementGuid;
-                var elm = ele.Table.Where(el => el.ElementGuid == guid).FirstOrDefault();
+                var elm = pdal.Table.Where(el => el.ElementGuid == guid).FirstOrDefault();
                 if (elm != null)
                 {
-                    Element = new dtoElement(elm.ElementGuid);
-                    Element.Set(elm);
+                    element = new dtoElement(elm.ElementGuid);
+                    element.Set(elm);
                 }
             }
-            if (Element == null)
+            if (element == null)
             {
                 // failed to retrieve element
                 Log("element not found:" + seed.Caption, false);
                 return;
             }
 
-            writer.WriteStartElement(Element.Type);
-            WriteElement(Element, seed, writer);
+            writer.WriteStartElement(element.Type);
+            WriteElement(element, seed, writer);
 
             for (int ct = 0; ct < seed.RowCount; ct++)
             {
                 writer.WriteStartElement(XML_DEFS.E_ROW);
                 writer.WriteAttributeString(XML_DEFS.ROWNAME, seed[2, ct].Text);
-                if (Element != null)
+                if (element != null)
                 {
-                    if (Element.Type.ToLower() == "logic")
-                        writer.WriteAttributeString(XML_DEFS.LOGICNAME, Element.Name);
+                    if (element.Type.ToLower() == "logic")
+                        writer.WriteAttributeString(XML_DEFS.LOGICNAME, element.Name);
                     else
                         writer.WriteAttributeString(XML_DEFS.LOGICNAME, string.Empty);
                 }
@@ -155,24 +155,23 @@ namespace BLL.Engines
         private DiagramLinkCollection SortLinks(DiagramLinkCollection links)
         {
             SortedList sl = new SortedList();
-            DiagramLinkCollection links2 = new DiagramLinkCollection();
+            DiagramLinkCollection sortedLinks = new DiagramLinkCollection();
 
             foreach (DiagramLink dl in links)
             {
-                int alt = 1;
+                int linkNumber = 1;
                 if (!string.IsNullOrEmpty(dl.Text))
-                    alt = Convert.ToInt32(dl.Text.Trim());
-                while (sl.ContainsKey(alt)) alt++;
-                sl.Add(alt, dl);
+                    linkNumber = Convert.ToInt32(dl.Text.Trim());
+                while (sl.ContainsKey(linkNumber)) linkNumber++;
+                sl.Add(linkNumber, dl);
             }
 
             for (int ct = 0; ct < sl.Count; ct++)
             {
-                DiagramLink dlink = (DiagramLink)sl.GetByIndex(ct);
-                links2.Add(dlink);
+                sortedLinks.Add((DiagramLink)sl.GetByIndex(ct));
             }
 
-            return links2;
+            return sortedLinks;
         }
 
         private void WriteElement(dtoElement dtoEle, TableNode node, XmlWriter writer)
