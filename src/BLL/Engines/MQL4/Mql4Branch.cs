@@ -48,9 +48,7 @@ namespace BLL.Engines.Mql4
         private string GetMqlLogicCall()
         {
             string call = string.Empty;
-            string mql = string.Empty;
             string preMql = string.Empty;
-            string postMql = string.Empty;
             string conditionMql = string.Empty;
 
 
@@ -96,7 +94,7 @@ namespace BLL.Engines.Mql4
 
             call += System.Environment.NewLine + "{" + System.Environment.NewLine;
 
-            return mql + call;
+            return call;
 
         }
 
@@ -220,7 +218,6 @@ namespace BLL.Engines.Mql4
         {
             bool cross = false;
 
-            string function_name = string.Empty;
             int start = 0;
             string shift = "1";
 
@@ -253,12 +250,12 @@ namespace BLL.Engines.Mql4
             {
                 string systemGuid = ProgramMain.Program.SelectedSystemGuid;
                 string firstFunctionName = (first.StartsWith("_")) ? first.Remove(0, 1) : first;
-                using (MT4.Model.PlatformDAL<MT4.Model.Function> functions = new MT4.Model.PlatformDAL<MT4.Model.Function>())
+                using (MT4.Model.PlatformDAL<MT4.Model.Function> dal = new MT4.Model.PlatformDAL<MT4.Model.Function>())
                 {
-                    MT4.Model.Function funcDAL = functions.Table.Where(el => el.SystemGuid == systemGuid && el.Name == firstFunctionName).FirstOrDefault();
-                    if (funcDAL != null)
+                    MT4.Model.Function function = dal.Table.Where(el => el.SystemGuid == systemGuid && el.Name == firstFunctionName).FirstOrDefault();
+                    if (function != null)
                     {
-                        dtoFunction dtoFunc = new dtoFunction(funcDAL, "");
+                        dtoFunction dtoFunc = new dtoFunction(function, "");
                         var shiftParameter = dtoFunc.Parameters.Where(p => p.Name.ToLower() == "shift").FirstOrDefault();
                         if (shiftParameter != null)
                             shiftParameter.Value += "+1";

@@ -25,9 +25,7 @@ namespace BLL.Engines
 
         public static string GetCode(dtoFunction function)
         {
-            Mql4Function f = new Mql4Function(function, null);
-
-            return f.Prototype;
+            return new Mql4Function(function, null).Prototype;
         }
         #endregion
 
@@ -78,9 +76,9 @@ namespace BLL.Engines
 
         private void GetExterns()
         {
-            using (var eDal = new MT4.Model.PlatformDAL<MT4.Model.Variable>())
+            using (var vDal = new MT4.Model.PlatformDAL<MT4.Model.Variable>())
             {
-                var vars = eDal.Table.Where(v => v.VarType.ToLower() == "extern" && v.SystemGuid == ProgramMain.Program.SelectedSystemGuid).OrderBy(v => v.Name).ToList();
+                var vars = vDal.Table.Where(v => v.VarType.ToLower() == "extern" && v.SystemGuid == ProgramMain.Program.SelectedSystemGuid).OrderBy(v => v.Name).ToList();
                 foreach (var v in vars)
                 {
                     var dto = new dtoVariable(v, "");
@@ -166,7 +164,7 @@ namespace BLL.Engines
                                 if (element != null)
                                 {
                                     m_recursion = 0;
-                                    ReGetDependecies(eDal, element);
+                                    ReGetDependencies(eDal, element);
                                 }
                                 else
                                 {
@@ -192,7 +190,7 @@ namespace BLL.Engines
             }
         }
 
-        private void ReGetDependecies(PlatformDAL<Element> eDal, Element element)
+        private void ReGetDependencies(PlatformDAL<Element> eDal, Element element)
         {
             if (m_recursion++ > m_maxRecursion)
             {
@@ -206,7 +204,7 @@ namespace BLL.Engines
                 var el = eDal.Table.Where(e => e.Name == dep.Name).FirstOrDefault();
                 if (el != null)
                 {
-                    ReGetDependecies(eDal, el);
+                    ReGetDependencies(eDal, el);
                 }
             }
         }
@@ -276,8 +274,8 @@ namespace BLL.Engines
         {
             foreach (var item in m_elementList.Where(e => e.ElementType == "variable").ToList())
             {
-                var item1 = item as Mql4Variable;
-                var code = item1.GetDeclaration(m_elementList);
+                var variable = item as Mql4Variable;
+                var code = variable.GetDeclaration(m_elementList);
                 mqlCode.AppendLine(code);
             }
         }
@@ -285,12 +283,12 @@ namespace BLL.Engines
         public void GetFunctions(StringBuilder mqlCode)
         {
             var libFuncs = new List<string>();
-            foreach (var function in m_elementList.Where(e => e is Mql4Function).ToList())
+            foreach (var element in m_elementList.Where(e => e is Mql4Function).ToList())
             {
-                var function1 = function as Mql4Function;
-                if (string.IsNullOrEmpty(function1.LibraryFunctionName) ||
-                    ! string.IsNullOrEmpty(function1.LibraryFunctionName) && ! libFuncs.Contains(function1.LibraryFunctionName))mqlCode.AppendLine(function1.GeneratedCode);
-                if (!string.IsNullOrEmpty(function1.LibraryFunctionName)) libFuncs.Add(function1.LibraryFunctionName);
+                var function = element as Mql4Function;
+                if (string.IsNullOrEmpty(function.LibraryFunctionName) ||
+                    ! string.IsNullOrEmpty(function.LibraryFunctionName) && ! libFuncs.Contains(function.LibraryFunctionName))mqlCode.AppendLine(function.GeneratedCode);
+                if (!string.IsNullOrEmpty(function.LibraryFunctionName)) libFuncs.Add(function.LibraryFunctionName);
             }
         }
 
@@ -364,7 +362,7 @@ namespace BLL.Engines
                         ParseTerminate(itlData, ref mqlList);
                         break;
                     default:
-                        Log("Malformed ITL, command not found: " + itlData.Command.ToString(), false);
+                        Log("Malformed ITL, command not found: " + itlData.Command, false);
                         break;
                 }
             }
@@ -463,7 +461,6 @@ namespace BLL.Engines
                                 code += funcExt.Call;
                             }
                         }
-                        code += string.Empty;
                         break;
                 }
                 code += mqlMessage.MqlPost;

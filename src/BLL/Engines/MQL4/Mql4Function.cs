@@ -51,8 +51,7 @@ namespace BLL.Engines.Mql4
                 dtoVariable retVal = new dtoVariable();
                 retVal.Name = m_returnVariableName;
                 retVal.DataType = m_function.ReturnType;
-                Mql4Variable mqlvar = new Mql4Variable(retVal);
-                return (mqlvar);
+                return new Mql4Variable(retVal);
             }
         }
 
@@ -67,9 +66,7 @@ namespace BLL.Engines.Mql4
 
                 if (parameters.Length>0)
                     parameters = parameters.Substring(0, parameters.Length-1);
-                string proto = retType + " " + m_function.Name + "(" + parameters.Trim() + ")";
-
-                return proto;
+                return retType + " " + m_function.Name + "(" + parameters.Trim() + ")";
             }
         }
 
@@ -102,8 +99,8 @@ namespace BLL.Engines.Mql4
                         foreach (dtoVariable vr in doubles)
                         {
                             string iname = vr.Name.Remove(0, 1);
-                            dtoVariable ints = m_function.Parameters.Where(i => i.DataType == "int" && i.Name == iname).FirstOrDefault();
-                            if (ints != null)
+                            dtoVariable intParameter = m_function.Parameters.Where(i => i.DataType == "int" && i.Name == iname).FirstOrDefault();
+                            if (intParameter != null)
                             {
                                 if (vr.Offset != null && vr.Offset.bOffsetEnabled)
                                 {
@@ -111,7 +108,7 @@ namespace BLL.Engines.Mql4
                                 }
                                 else
                                 {
-                                    ints.Value = vr.Value;
+                                    intParameter.Value = vr.Value;
                                     vr.Value = "0";
                                 }
                             }
@@ -148,8 +145,7 @@ namespace BLL.Engines.Mql4
 
         private string GetValue(dtoVariable dtoVar)
         {
-            string value = string.IsNullOrWhiteSpace(dtoVar.Value) ? dtoVar.DefaultValue : dtoVar.Value;
-            return value;
+            return string.IsNullOrWhiteSpace(dtoVar.Value) ? dtoVar.DefaultValue : dtoVar.Value;
         }
 
         public string CodeType
@@ -193,10 +189,10 @@ namespace BLL.Engines.Mql4
                             call = depen.Name + " ( ";
                             // split template into fields, V:field1,V:field2,... +
                             string[] variables = depen.Template.Split(',');
-                            foreach (string var in variables)
+                            foreach (string field in variables)
                             {
                                 // get value of variable on element
-                                call += GetValue(var) + ",";
+                                call += GetValue(field) + ",";
                             }
 
                             call = call.Substring(0, call.Length - 1); // remove last , added above

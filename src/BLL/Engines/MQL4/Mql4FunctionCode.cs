@@ -174,9 +174,9 @@ namespace BLL.Engines.Mql4
                         /// load value into any new parameters
                         foreach (var p in dtoFunc.Parameters)
                         {
-                            string saveDefaultValue = savedParameters.Where(i => i.Name == p.Name).Select(i => i.Value).FirstOrDefault();
-                            if (!string.IsNullOrWhiteSpace(saveDefaultValue))
-                                p.Value = saveDefaultValue;
+                            string savedValue = savedParameters.Where(i => i.Name == p.Name).Select(i => i.Value).FirstOrDefault();
+                            if (!string.IsNullOrWhiteSpace(savedValue))
+                                p.Value = savedValue;
                             else
                             {
                                 p.Value = savedParameters.Where(i => i.DisplayOrder == p.DisplayOrder).Select(i => i.Value).FirstOrDefault();

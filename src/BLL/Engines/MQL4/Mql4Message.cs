@@ -158,8 +158,7 @@ namespace BLL.Engines.Mql4
                 name = Mql4Utils.GetNextName( basename );
 
 
-            Mql4Variable var = new Mql4Variable(new dtoVariable() { Name = name, DataType = dataType, Value = "", DefaultValue = "", Type = "variable", ElementGuid = Guid.NewGuid().ToString(), VarType = "global" });
-            this.m_dependencies.Add( var );
+            this.m_dependencies.Add(new Mql4Variable(new dtoVariable() { Name = name, DataType = dataType, Value = "", DefaultValue = "", Type = "variable", ElementGuid = Guid.NewGuid().ToString(), VarType = "global" }));
 
             return name;
         }
@@ -198,15 +197,13 @@ namespace BLL.Engines.Mql4
 
         private string GetMessageElementValue()
         {
-            string mql = "";
-
             string type = "";
             string name = "";
-            dtoVariable var = this.m_element as dtoVariable;
-            if (var != null)
+            dtoVariable variable = this.m_element as dtoVariable;
+            if (variable != null)
             {
-                type = var.DataType;
-                name = var.Name;
+                type = variable.DataType;
+                name = variable.Name;
             }
 
             dtoFunction func = this.m_element as dtoFunction;
@@ -223,9 +220,7 @@ namespace BLL.Engines.Mql4
             else if (type == "datetime")
                 value = "TimeToStr(" + name + ")";
 
-            mql = "\"Value of " + name + ":\"," + value;
-
-            return mql;
+            return "\"Value of " + name + ":\"," + value;
         }
     }
 }

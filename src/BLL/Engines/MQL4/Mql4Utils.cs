@@ -21,15 +21,15 @@ namespace BLL.Engines.Mql4
 
         public static string GetGlobalName(string basename)
         {
-            Tuple<string, string> global = _globalNames.Where(i => i.Item1.ToString() == basename).FirstOrDefault();
+            Tuple<string, string> global = _globalNames.Where(i => i.Item1 == basename).FirstOrDefault();
 
             if (global != null)
-                return global.Item2.ToString();
+                return global.Item2;
             else
             {
-                string guid = basename + Guid.NewGuid().ToString().Substring(0, 6);
-                _globalNames.Add(new Tuple<string, string>(basename, guid));
-                return guid;
+                string globalName = basename + Guid.NewGuid().ToString().Substring(0, 6);
+                _globalNames.Add(new Tuple<string, string>(basename, globalName));
+                return globalName;
             }
         }
 

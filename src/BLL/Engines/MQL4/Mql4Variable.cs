@@ -211,8 +211,6 @@ namespace BLL.Engines.Mql4
         {
             get
             {
-                string type = "0";
-
                 switch (m_variable.DataType.ToLower())
                 {
                     case "int":
@@ -239,7 +237,7 @@ namespace BLL.Engines.Mql4
                     case "void":
                         return "";
                     default:
-                        return type;
+                        return "0";
                 }
             }
         }

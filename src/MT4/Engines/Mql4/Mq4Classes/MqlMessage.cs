@@ -64,10 +64,9 @@ namespace MT4.Engines.Mql4.Mq4Classes
 
         private string GetMql()
         {
-            var result = "";
-            var m = MqlUtils.GetNextName(m_element + "_msg");
-            m_dependencies.Add(new dtoVariable() { Name = m, DataType = "string", Type = "global" });
-            return result;
+            var name = MqlUtils.GetNextName(m_element + "_msg");
+            m_dependencies.Add(new dtoVariable() { Name = name, DataType = "string", Type = "global" });
+            return "";
         }
 
     }
