@@ -113,9 +113,9 @@ namespace BLL
                 case "finddrawings":
                     {
                         _drawings.Clear();
-                        using (var config = new Model.PlatformDAL<Model.Function>())
+                        using (var dal = new Model.PlatformDAL<Model.Function>())
                         {
-                        _drawings = config.Table.Where(f => f.SystemGuid == _shellService.SelectedSystemGuid && f.DrawingXml != null).ToList();
+                        _drawings = dal.Table.Where(f => f.SystemGuid == _shellService.SelectedSystemGuid && f.DrawingXml != null).ToList();
 
                             if (_drawings!=null)
                         {
@@ -125,7 +125,7 @@ namespace BLL
                                 {
                                     entry.BuildNumber = entry.BuildNumber + 1;
 
-                                    config.SaveChanges();
+                                    dal.SaveChanges();
 
                                     if (string.IsNullOrEmpty(_shellService.SelectedSystemGuid))
                                     {

@@ -56,26 +56,26 @@ namespace BLL
                         list.Add(drawing);
                     }
 
-                    using (var config = new PlatformDAL<Model.Function>())
+                    using (var dal = new PlatformDAL<Model.Function>())
                     {
-                        var drawings = config.Table.Where(f => f.SystemName == "icustom").ToList();
+                        var drawings = dal.Table.Where(f => f.SystemName == "icustom").ToList();
 
                         foreach (var d in drawings)
                         {
-                            config.Table.Remove(d);
+                            dal.Table.Remove(d);
                         }
 
-                        config.SaveChanges();
+                        dal.SaveChanges();
                     }
 
-                    using (var config = new PlatformDAL<Model.Function>())
+                    using (var dal = new PlatformDAL<Model.Function>())
                     {
                         foreach (dtoFunction dto in list)
                         {
-                            config.Table.Add(new Model.Function().Set(dto));
+                            dal.Table.Add(new Model.Function().Set(dto));
                         }
 
-                        config.SaveChanges();
+                        dal.SaveChanges();
 
                     }
                 }

@@ -23,9 +23,9 @@ namespace BLL
 		/// <returns></returns>
 		public static bool Reload()
         {
-			using (var pdal = new ConfigDAL<ReservedWord>())
+			using (var dal = new ConfigDAL<ReservedWord>())
 			{
-				_reservedWords = pdal.Table.Select(r => r.Value).ToList<string>();
+				_reservedWords = dal.Table.Select(r => r.Value).ToList<string>();
 			}
 
 			using (var pdal = new PlatformDAL<Element>())

@@ -145,14 +145,12 @@ namespace Interface
 
         public void LoadFromIdfFile(string fullpathfilename)
         {
-            var customIndicators = new BLL.CustomIndicators();
-            customIndicators.LoadFromIdfFile(fullpathfilename);
+            new BLL.CustomIndicators().LoadFromIdfFile(fullpathfilename);
         }
 
         public List<uxDtoFunction> GetAllCustomIndicators(string path)
         {
-            var customIndicators = new BLL.CustomIndicators();
-            return ProgramMain.Program.Mapper.Map<List<uxDtoFunction>>(customIndicators.LoadAll(path));
+            return ProgramMain.Program.Mapper.Map<List<uxDtoFunction>>(new BLL.CustomIndicators().LoadAll(path));
         }
 
         public void OpenWebPage(string url)
@@ -559,8 +557,7 @@ namespace Interface
 
         public void OptionsSave(List<BLL.dtoOption> list)
         {
-            var options = new BLL.Options();
-            options.Save(list);
+            new BLL.Options().Save(list);
         }
 
         public void Save(List<uxDtoChooseItem> list)
