@@ -8,7 +8,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// Job 2: an Expert Advisor built from a system's drawings, as the IDE's Build command builds it
+    /// An Expert Advisor built from a system's drawings, as the IDE's Build command builds it
     /// </summary>
     public class BuildTests : ProgramTest
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// Jobs 10 to 15: choose lists, options, IDE data, languages, name validation, product and folders
+    /// Choose lists, options, IDE data, languages, name validation, product and folders
     /// </summary>
     public class ConfigurationTests : ProgramTest
     {

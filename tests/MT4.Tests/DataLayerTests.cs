@@ -7,7 +7,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// The platform database as the jobs use it: elements with their parts, functions with their parameters
+    /// The platform database as the program uses it: elements with their parts, functions with their parameters
     /// </summary>
     public class DataLayerTests : ProgramTest
     {

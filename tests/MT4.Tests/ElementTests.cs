@@ -7,7 +7,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// Jobs 3, 4 and 5: systems, their elements and their EA inputs, through the platform service
+    /// Systems, their elements and their EA inputs, through the platform service
     /// </summary>
     public class ElementTests : ProgramTest
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// Jobs 6, 7, 8, 9 and 16: export, JSON import, custom indicators, prototypes, code engines and extensions
+    /// Export, JSON import, custom indicators, prototypes, code engines and extensions
     /// </summary>
     public class ExchangeTests : ProgramTest
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace MT4.Tests
 {
     /// <summary>
-    /// Job 1: the start of the program, through the steps Main takes
+    /// The start of the program, through the steps Main takes
     /// </summary>
     public class StartTests : ProgramTest
     {
