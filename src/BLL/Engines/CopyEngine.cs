@@ -47,7 +47,7 @@ namespace BLL.Engines
 
             foreach (string destination in destinations)
             {
-                OK = OK && CopyTo(source, destination);
+                OK = CopyTo(source, destination) && OK;
             }
 
             return OK;

@@ -86,7 +86,7 @@ namespace BLL.Engines
             BuildProgress progress = new BuildProgress()
             {
                 Status = message + "..." + Environment.NewLine + _T("Elapsed MilliSeconds") + ":" + buildStep.Duration.ToString() + Environment.NewLine,
-                Step = (m_startStep++ <= m_endStep) ? m_startStep : m_endStep,
+                Step = (m_startStep++ < m_endStep) ? m_startStep : m_endStep,
                 Error = error
             };
 

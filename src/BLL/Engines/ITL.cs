@@ -83,7 +83,8 @@ namespace BLL.Engines
             }
             else if (Type == "link")
             {
-                LinkName = parts[1].Trim().ToLower();
+                if (parts.Count() > 2)
+                    LinkName = parts[2].Trim().ToLower();
             }
             else // Element
             {
@@ -302,7 +303,7 @@ namespace BLL.Engines
                 string ch = string.Empty;
                 if (errorLine >= 0 && pos >= 0)
                 {
-                    TextReader tr = new StreamReader(xml, true);
+                    TextReader tr = new StringReader(xml);
                     
                     int line = 1;
 
@@ -481,7 +482,7 @@ namespace BLL.Engines
             if (!string.IsNullOrEmpty(guid))
             {
                 if (table.Contains(guid))
-                    elementItl = table[name] as ElementItl;
+                    elementItl = table[guid] as ElementItl;
                 else
                 {
                     elementItl = new ElementItl(guid, value);

@@ -64,6 +64,7 @@ namespace BLL.Engines
             catch (Exception ex)
             {
                 Log(ex);
+                throw;
             }
             foreach (var item in m_loopCode)
             {
@@ -330,6 +331,7 @@ namespace BLL.Engines
             catch (System.Exception ex)
             {
                 Log(ex);
+                throw;
             }
         }
 
