@@ -134,10 +134,10 @@ namespace MT4.Tests
             function.Parameters[0].Value = "20";
             function.Parameters[1].Value = "2.5";
 
-            function.Code = "double fnBands(double width, int period, int shift)";
+            function.Code = "double fnBands(int period, double width, int shift)";
             Platform.ParseFunctionPrototypeFromCode(ref function);
 
-            Assert.Equal(new[] { "width=20", "period=20", "shift=" }, function.Parameters.Select(p => p.Name + "=" + p.Value));
+            Assert.Equal(new[] { "period=20", "width=2.5", "shift=" }, function.Parameters.Select(p => p.Name + "=" + p.Value));
         }
 
         [Fact]

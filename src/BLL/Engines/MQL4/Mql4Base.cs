@@ -54,7 +54,7 @@ namespace BLL.Engines.Mql4
                     ele = new Mql4Function(element);
                     break;
                 default:
-                    Utils.Log("unsupported element type: " + ElementType + " for guid: " + Guid);
+                    Utils.Log("unsupported element type: " + element.Type + " for guid: " + element.ElementGuid);
                     break;
             }
             return ele;

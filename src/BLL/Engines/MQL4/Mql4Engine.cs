@@ -146,7 +146,7 @@ namespace BLL.Engines
                         if (e is MT4.Model.Function)
                         {
                             var f = e as MT4.Model.Function;
-                            if (f.ReturnType != null && f.ReturnType != "void")
+                            if (!string.IsNullOrEmpty(f.ReturnType) && f.ReturnType != "void")
                             {
                                 var funcVar = new dtoVariable();
                                 funcVar.Name = "_" + f.Name;
@@ -447,7 +447,7 @@ namespace BLL.Engines
                         var mqlFunction = new Mql4Function(itlData.Element, null);
                         Add(mqlFunction);
                         code += mqlFunction.Call;
-                        if (mqlFunction.ReturnVariable.DataType.ToLower() != "void") Add(mqlFunction.ReturnVariable);
+                        if (mqlFunction.ReturnVariable.Name != "" && mqlFunction.ReturnVariable.DataType.ToLower() != "void") Add(mqlFunction.ReturnVariable);
                         break;
                     case "loop":
                         var mqlLoop = new Mql4Loop(itlData.Element, null);

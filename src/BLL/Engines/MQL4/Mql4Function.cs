@@ -16,7 +16,7 @@ namespace BLL.Engines.Mql4
             : base(function)
         {
             m_function = function as dtoFunction;
-            m_returnVariableName = ((m_function.ReturnType == "void") ? "" : "_" + m_function.Name);
+            m_returnVariableName = ((string.IsNullOrEmpty(m_function.ReturnType) || m_function.ReturnType == "void") ? "" : "_" + m_function.Name);
             if (m_function.CodeType == "native-snippet")
                 MQL = "";
             else

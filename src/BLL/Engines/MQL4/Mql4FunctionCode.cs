@@ -103,12 +103,12 @@ namespace BLL.Engines.Mql4
                                 ptrim = ptrim.Substring(0, indexEquals).Trim();
                             }
 
-                            /// split param by space - must be 2 elements. type space name
+                            /// split param by space - at least 2 elements. [modifier space] type space name
                             string[] split = ptrim.Split(new char[] { ' ' });
-                            if (split.Length == 2)
+                            if (split.Length >= 2)
                             {
-                                string type = split[0].Trim();
-                                string pname = split[1].Trim();
+                                string type = split[split.Length - 2].Trim();
+                                string pname = split[split.Length - 1].Trim();
 
                                 /// look for an existing parameter value stored from earlier
                                 dtoVariable existingParm = dtoFunc.Parameters.Where(v => v.Name == pname).FirstOrDefault();
@@ -171,15 +171,15 @@ namespace BLL.Engines.Mql4
                         foreach (var p in parameters)
                             dtoFunc.Parameters.Add(p);
 
-                        /// load value into any new parameters
+                        /// load value into any new parameters: by name, else from a renamed one at the same place
                         foreach (var p in dtoFunc.Parameters)
                         {
                             string savedValue = savedParameters.Where(i => i.Name == p.Name).Select(i => i.Value).FirstOrDefault();
                             if (!string.IsNullOrWhiteSpace(savedValue))
                                 p.Value = savedValue;
-                            else
+                            else if (!savedParameters.Any(i => i.Name == p.Name))
                             {
-                                p.Value = savedParameters.Where(i => i.DisplayOrder == p.DisplayOrder).Select(i => i.Value).FirstOrDefault();
+                                p.Value = savedParameters.Where(i => i.DisplayOrder == p.DisplayOrder && parameters.All(n => n.Name != i.Name)).Select(i => i.Value).FirstOrDefault() ?? p.Value;
                             }
                         }
                     }
@@ -189,7 +189,7 @@ namespace BLL.Engines.Mql4
 
         private static void CreateDependency(dtoFunction function, string line)
         {
-            string[] depStrs = line.Replace(_depend, "").Replace(System.Environment.NewLine, "").Split(new char[] { ',' });
+            string[] depStrs = line.Replace(_depend, "").Replace(System.Environment.NewLine, "").Split(new char[] { ',' }).Select(d => d.Trim()).ToArray();
 
             List<string> depFuncGuids = new List<string>();
 

@@ -15,6 +15,7 @@ namespace BLL.Engines.Mql4
             int i = 0;
             while (_nextNames.Contains(basename + (++i).ToString()))
                 _nextNames.Add(basename + i.ToString());
+            _nextNames.Add(basename + i.ToString());
 
             return basename + i.ToString();
         }
