@@ -57,13 +57,14 @@ namespace BLL
 
             var steps=AssembleTasks();
 
-            _buildForm=new BLL.Forms.form_Build(steps, autoClose);
+            using (_buildForm=new BLL.Forms.form_Build(steps, autoClose))
+            {
+                _buildForm.ShowDialog();
 
-            _buildForm.ShowDialog();
+                _shellService.Log(_T("build"), _buildForm.Log);
 
-             _shellService.Log(_T("build"), _buildForm.Log);
-
-             return _buildForm.ErrorCount;
+                return _buildForm.ErrorCount;
+            }
         }
 
         /// <summary>
@@ -307,7 +308,7 @@ namespace BLL
                     Steps = new List<BuildStep>()
                 };
 
-                package.Steps.Add(new BuildStep { Name = "gencode", Command = "gencode", Message = _T("Generating MQL"), Step = stepCounter += 1, StepRange=1 });
+                package.Steps.Add(new BuildStep { Name = "gencode", Command = "gencode", Message = _T("Generating MQL"), Step = stepCounter += 10, StepRange=1 });
 
                 package.Steps.Add(new BuildStep { Name = "compile", Command = "compile", Message = _T("Compiling MQL"), Step = stepCounter += 1, StepRange=1 });
 

@@ -97,14 +97,15 @@ namespace BLL
                 if (System.IO.File.Exists(fullpathfilename))
                 {
                     var name = Path.GetFileNameWithoutExtension(fullpathfilename);
+                    var platform = ProgramMain.Program.Platform.ToLower();
                     using (var config = new ConfigDAL<IdfTable>())
                     {
-                        config.Table.RemoveRange(config.Table.Where(i => i.CiName == name));
+                        config.Table.RemoveRange(config.Table.Where(i => i.CiName == name && i.Platform == platform));
                         int order = 0;
                         foreach (var line in File.ReadAllLines(fullpathfilename).Where(l => l.Trim().Length > 0))
                         {
                             var cells = line.Split(',').Select(c => c.Trim()).Concat(new[] { "", "", "", "" }).ToArray();
-                            config.Table.Add(new IdfTable { Platform = ProgramMain.Program.Platform.ToLower(), CiName = name, ValueType = cells[0], DataName = cells[1], DataType = cells[2], DataValue = cells[3], DisplayOrder = ++order });
+                            config.Table.Add(new IdfTable { Platform = platform, CiName = name, ValueType = cells[0], DataName = cells[1], DataType = cells[2], DataValue = cells[3], DisplayOrder = ++order });
                         }
                         config.SaveChanges();
                     }

@@ -206,7 +206,7 @@ namespace BLL
                     foreach (var v in functions)
                     {
                         if (names.Contains(v.Name)) continue;
-                        names.Add("_"+v.Name);
+                        names.Add(v.Name);
                         items.Add(new uxDtoChooseItem { ListName = _T("Functions"), Name = v.Name, Type = v.ReturnType, Source = v.Platform, Author = v.Author, Tooltip = v.ToolTip, DisplayOrder = 20 });
                     }
                     _chooseLists.Add(items);
@@ -557,6 +557,7 @@ namespace BLL
             catch (Exception err)
             {
                 Utils.Log(err);
+                throw;
             }
         }
        

@@ -66,7 +66,7 @@ namespace BLL
 							error = _T("No spaces allowed");
 						else
 						{
-							if (_reservedWords.Contains(text) || _elementNames.Contains(text))
+							if (_reservedWords.Contains(text.Trim()) || _elementNames.Contains(text.Trim()))
 								error = _T("Name not available");
 						}
 					}

@@ -17,13 +17,14 @@ namespace BLL
                 si.RedirectStandardOutput = true;
                 si.RedirectStandardError = true;
 
-                var proc = Process.Start(si);
-                
-                var stderrTask = proc.StandardError.ReadToEndAsync();
-                stdout = proc.StandardOutput.ReadToEnd();
-                stderr = stderrTask.Result;
-                stdout = stdout + stderr;
-                proc.WaitForExit();
+                using (var proc = Process.Start(si))
+                {
+                    var stderrTask = proc.StandardError.ReadToEndAsync();
+                    stdout = proc.StandardOutput.ReadToEnd();
+                    stderr = stderrTask.Result;
+                    stdout = stdout + stderr;
+                    proc.WaitForExit();
+                }
                 log += compiler + " " + si.Arguments;
 
                 if (writeOutput)
