@@ -114,8 +114,7 @@ namespace MT4.Model
         {
             if ( obj is Function )
             {
-                if ((obj as Function).Name == this.Name)
-                    return 0;
+                return string.Compare(this.Name, (obj as Function).Name);
             }
             return 1;
         }
