@@ -22,7 +22,7 @@ namespace BLL.Forms
         private readonly Button _button = new Button { Dock = DockStyle.Bottom, Text = "Cancel" };
         private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
         private readonly StringBuilder _log = new StringBuilder();
-        private readonly bool _autoClose;
+        private bool _autoClose;
         private bool _done;
 
         #endregion
@@ -53,6 +53,8 @@ namespace BLL.Forms
                 if (_done) DialogResult = DialogResult.OK;
                 else _cancel.Cancel();
             };
+            // closing while the build runs cancels it; the window closes when the build has stopped
+            FormClosing += (s, e) => { if (!_done) { _cancel.Cancel(); _autoClose = true; e.Cancel = true; } };
             Shown += async (s, e) => await RunBuild();
         }
 
